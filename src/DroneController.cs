@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class DroneController : AiController
+{
+	public override void UpdateCarriedObjectTransform(GameObject go)
+	{
+		if ( go != null )
+		{
+			// Hangs the carried object directly below the drone: lowered by the drone's half
+			// height, then by the object's own half height, so the two bounds touch.
+			Vector3 rightHandPosition = transform.position;
+
+			if( BodyCollider != null )
+			{
+				rightHandPosition.y -= BodyCollider.bounds.extents.y;
+			}
+
+			if( go.GetComponent<Collider>() != null )
+			{
+				rightHandPosition.y -= go.GetComponent<Collider>().bounds.extents.y;
+			}
+
+			go.transform.position = rightHandPosition;
+			// The carried object takes the drone's rotation every update, not just its position.
+			go.transform.rotation = transform.rotation;
+		}
+	}
+}
