@@ -99,9 +99,9 @@ public class AttackBehavior : AiBehavior {
 
                     // If we're in range and able to attack, then do it.
                     if (_attackDelayTimer <= 0f && AiController.HasAnimation(AnimId.Attack) && 
-                        AiController.Grounded && AiController.CurrentStateId == AnimStateMachine.StateId.Move ) {
+                        AiController.Grounded && AiController.CurrentStateId == EntityStateId.Base ) {
                         // Restart the cooldown before attacking. Attacks also require an attack
-                        // animation, being grounded and being in the Move state.
+                        // animation, being grounded and being in the Base state.
                         _attackDelayTimer = AttackDelay;
                         AiController.Attack(Target, TargetTagList);
                     }

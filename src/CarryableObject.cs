@@ -4,6 +4,7 @@ public class CarryableObject : MonoBehaviour {
 
 	public bool Carried { get; private set; }
 	public EntityController Carrier { get; private set; }
+	private int _layer;
 
 	/// <summary>
 	/// While carried, physics and collisions are switched off so the object follows its carrier.
@@ -17,8 +18,9 @@ public class CarryableObject : MonoBehaviour {
 			if (GetComponent<Collider>() != null)
 			{
 				GetComponent<Collider> ().enabled = false;
-				// The layer is only changed when a collider exists, and it is not put back on
+				// The layer is only changed when a collider exists, and it is put back on
 				// release.
+				_layer = gameObject.layer;
 				gameObject.layer = Const.Layer.Offscreen;
 			}
 			if (GetComponent<Rigidbody> () != null)
@@ -31,6 +33,7 @@ public class CarryableObject : MonoBehaviour {
 			if (GetComponent<Collider>() != null)
 			{
 				GetComponent<Collider> ().enabled = true;
+				gameObject.layer = _layer;
 			}
 			if (GetComponent<Rigidbody>() != null)
 			{

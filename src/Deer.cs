@@ -84,16 +84,15 @@ public class Deer : MonoBehaviour
             }
         }
 
-        // These hide the deer without setting IsOffScreen, so it stays "on screen" with its timers
-        // running until the next toggle.
+        // These hide the deer and set IsOffScreen, so it stays off screen until the next toggle.
         if (!IsOffScreen)
         {
             Vector3 playerPosition = _player.transform.position;
-            // Getting too close sends it away, and since this runs every frame the sound keeps
-            // playing while the flag stays false.
+            // Getting too close sends it away.
             if (Vector3.Distance(playerPosition, transform.position) < MinDistToPlayer)
             {
                 transform.position = OffScreenPosition;
+                IsOffScreen = true;
 
                 if (RelocateSound != null)
                 {
@@ -111,6 +110,7 @@ public class Deer : MonoBehaviour
                 if (_onScreenTimer >= _relocateTimeOnScreen)
                 {
                     transform.position = OffScreenPosition;
+                    IsOffScreen = true;
 
 
                     if (RelocateSound != null)

@@ -67,6 +67,7 @@ public class EntityController : VoxelAnimController
         StateMachine = new StateMachine();
         StateMachine.AddState((int)EntityStateId.Base, EnterBase, UpdateBase, ExitBase);
         StateMachine.AddState((int)EntityStateId.Attack, EnterAttack, UpdateAttack);
+        StateMachine.AddState((int)EntityStateId.Heal, EnterHeal, UpdateAttack);
         StateMachine.AddState((int)EntityStateId.Death, EnterDeath, UpdateDeath);
         StateMachine.AddState((int)EntityStateId.Sleep, EnterSleep);
         StateMachine.AddState((int)EntityStateId.Kicked, null, UpdateKicked);
@@ -190,6 +191,17 @@ public class EntityController : VoxelAnimController
         StateMachine.ChangeState((int)EntityStateId.Attack);
     }
 
+    /// <summary>
+    /// The twin of Attack: the Heal state plays the heal animation and, at its ActionTime, heals
+    /// instead of hurting.
+    /// </summary>
+    public virtual void Heal(GameObject target, string[] targetTagList)
+    {
+        AttackTarget = target;
+        AttackTargetTagList = targetTagList;
+        StateMachine.ChangeState((int)EntityStateId.Heal);
+    }
+
 
     // Base state stuff
     protected virtual void EnterBase()
@@ -228,7 +240,7 @@ public class EntityController : VoxelAnimController
         {
             // Random sounds
             if (Sound != null 
-                && Sound.time >= Sound.clip.length
+                && !Sound.isPlaying
                 && !Sound.loop)
             {
                 _soundTimer += Time.deltaTime;
@@ -290,6 +302,11 @@ public class EntityController : VoxelAnimController
         AttackTimer = 0f;
         PlayAnimation(AnimId.Attack);
     }
+    protected virtual void EnterHeal()
+    {
+        AttackTimer = 0f;
+        PlayAnimation(AnimId.Heal);
+    }
     protected virtual void UpdateAttack()
     {
         // The hit lands on the single frame where the timer crosses ActionTime. Example:
@@ -322,7 +339,7 @@ public class EntityController : VoxelAnimController
                 if (AttackTargetTagList.Contains(c.gameObject.tag))
                 {
                     var controller = c.gameObject.GetComponent<EntityController>();
-                    controller.TakeDamage(CurrAnimation.Damage, this.gameObject);
+                    ApplyHit(controller);
                 }
             }
         }
@@ -331,8 +348,16 @@ public class EntityController : VoxelAnimController
             // Without an attack sphere the stored AttackTarget always takes the damage, however
             // far away it is.
             var controller = AttackTarget.gameObject.GetComponent<EntityController>();
-            controller.TakeDamage(CurrAnimation.Damage, this.gameObject);
+            ApplyHit(controller);
         }
+    }
+
+    private void ApplyHit(EntityController controller)
+    {
+        if (CurrentStateId == EntityStateId.Heal)
+            controller.ReceiveHealing(CurrAnimation.Damage);
+        else
+            controller.TakeDamage(CurrAnimation.Damage, this.gameObject);
     }
 
     // Death state stuff

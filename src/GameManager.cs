@@ -515,8 +515,7 @@ public class GameManager : Singleton<GameManager>
         if (VideoGuiTexture != null)
         {
             var color = VideoGuiTexture.color;
-            // The alpha value is scaled from 0 up to 128 rather than to 1.
-            color.a = 128f * percent;
+            color.a = percent;
             VideoGuiTexture.color = color;
         }
 
@@ -603,7 +602,7 @@ public class GameManager : Singleton<GameManager>
         if (VideoGuiTexture != null)
         {
             var color = VideoGuiTexture.color;
-            color.a = 128f * (1f - percent);
+            color.a = 1f - percent;
             VideoGuiTexture.color = color;
         }
 

@@ -63,12 +63,12 @@ public class GlitchScreenOverlayEffect : MonoBehaviour
 					    // sit half-way between the start and end ranges.
 					    float endValue = ( Singleton<MusicManager>.Instance.PercentThroughSong - GlitchStartPercentThroughSong ) / howFarWeAreThroughEndSection;
 
-					    _timeToNextGlitch = UnityEngine.Random.Range( Mathf.Lerp( TimeBetweenGlitchesStartMin, TimeBetweenGlitchesEndMin, endValue ), Mathf.Lerp( TimeBetweenGlitchesStartMax, TimeBetweenGlitchesEndMax, endValue ) );
-					    _glitchShowTime = UnityEngine.Random.Range( GlitchShowTimeMin, GlitchShowTimeMax );
-
 					    // Subtracting keeps any time left over rather than resetting to zero, so
 					    // the gaps between glitches do not drift.
 					    _glitchTimer -= _timeToNextGlitch;
+
+					    _timeToNextGlitch = UnityEngine.Random.Range( Mathf.Lerp( TimeBetweenGlitchesStartMin, TimeBetweenGlitchesEndMin, endValue ), Mathf.Lerp( TimeBetweenGlitchesStartMax, TimeBetweenGlitchesEndMax, endValue ) );
+					    _glitchShowTime = UnityEngine.Random.Range( GlitchShowTimeMin, GlitchShowTimeMax );
 				    }
 			    }
 		    }

@@ -93,9 +93,10 @@ public class SurvivorPickupBehavior : AiBehavior
                                             }
                                         }
                                     }
-                                    // Only the first free object returned is tested per scan, even
-                                    // if it fails the tile or path checks.
-                                    break;
+                                    // The scan stops at the first free object that passes the
+                                    // tile and path checks.
+                                    if (_objectToPickup != null)
+                                        break;
                                 }
                             }
                         }

@@ -10,6 +10,8 @@ public class VoxelAnimInfo
     public float AnimFps = 12;
     public bool Looping = false;
 	public float ActionTime = 0;
+    public SphereCollider Collider = null;
+    public float Damage = 0;
     public AudioSource Sound = null;
     public float SoundPlayDelay = 0;
 }

@@ -54,6 +54,8 @@ public class VoxelAnimation
         BaseFps = AnimFps = voxelAnimInfo.AnimFps;
         Looping = voxelAnimInfo.Looping;
 		ActionTime = voxelAnimInfo.ActionTime;
+        Collider = voxelAnimInfo.Collider;
+        Damage = voxelAnimInfo.Damage;
         Sound = voxelAnimInfo.Sound;
         SoundPlayDelay = voxelAnimInfo.SoundPlayDelay;
 

@@ -143,10 +143,10 @@ public class WanderFlyBehavior : AiBehavior
 
             if (_room != null)
             {
-                // Bounds takes a full size, so X/Z span ±7.5 around our position. Using extents.y
-                // as the size halves the height band: YRange 0.5–7.5 gives y from 2.25 to 5.75.
+                // Bounds takes a full size, so X/Z span ±7.5 around our position and y spans the
+                // room's height band.
                 // The box is not clipped to the room.
-                Bounds randPosBounds = new Bounds(new Vector3(this.transform.position.x, _bounds.center.y, this.transform.position.z), new Vector3(15.0f, _bounds.extents.y, 15.0f));
+                Bounds randPosBounds = new Bounds(new Vector3(this.transform.position.x, _bounds.center.y, this.transform.position.z), new Vector3(15.0f, _bounds.size.y, 15.0f));
                 _wanderTargetPosition = Util.RandomPosInBounds(randPosBounds);
             }
         }
