@@ -1,0 +1,982 @@
+// Stand-in for Unity's player services: Time, Input (with KeyCode and Event), Screen, Cursor,
+// Application (level loading), Debug (console logging), LayerMask (names from
+// ProjectSettings/TagManager.asset), Resources (assets added by Host.AddResource),
+// ScriptableObject, TextAsset, and the coroutine yield types. Host drives their state.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class UnityException : Exception
+    {
+        public UnityException()
+        {
+        }
+
+        public UnityException(string message)
+            : base(message)
+        {
+        }
+    }
+
+    // ---- Time ----
+
+    public static class Time
+    {
+        internal static double _time;
+        internal static double _unscaledTime;
+        internal static double _timeSinceLevelLoad;
+        internal static float _deltaTime;
+        internal static float _unscaledDeltaTime;
+        internal static float _timeScale = 1f;
+        internal static int _frameCount;
+
+        internal static void Reset()
+        {
+            _time = 0;
+            _unscaledTime = 0;
+            _timeSinceLevelLoad = 0;
+            _deltaTime = 0f;
+            _unscaledDeltaTime = 0f;
+            _timeScale = 1f;
+            _frameCount = 0;
+        }
+
+        internal static void BeginFrame(float dt)
+        {
+            _frameCount++;
+            _unscaledDeltaTime = dt;
+            _deltaTime = dt * _timeScale;
+            _unscaledTime += dt;
+            _time += _deltaTime;
+            _timeSinceLevelLoad += _deltaTime;
+        }
+
+        /// <summary>This frame's time times timeScale.</summary>
+        public static float deltaTime
+        {
+            get { return _deltaTime; }
+        }
+
+        public static float unscaledDeltaTime
+        {
+            get { return _unscaledDeltaTime; }
+        }
+
+        public static float smoothDeltaTime
+        {
+            get { return _deltaTime; }
+        }
+
+        /// <summary>Scaled game time since Host.Reset.</summary>
+        public static float time
+        {
+            get { return (float)_time; }
+        }
+
+        public static float unscaledTime
+        {
+            get { return (float)_unscaledTime; }
+        }
+
+        public static float realtimeSinceStartup
+        {
+            get { return (float)_unscaledTime; }
+        }
+
+        public static float timeSinceLevelLoad
+        {
+            get { return (float)_timeSinceLevelLoad; }
+        }
+
+        public static float timeScale
+        {
+            get { return _timeScale; }
+            set { _timeScale = value < 0f ? 0f : value; }
+        }
+
+        public static int frameCount
+        {
+            get { return _frameCount; }
+        }
+    }
+
+    // ---- Input ----
+
+    public enum KeyCode
+    {
+        None = 0,
+        Backspace = 8,
+        Tab = 9,
+        Clear = 12,
+        Return = 13,
+        Pause = 19,
+        Escape = 27,
+        Space = 32,
+        Exclaim = 33,
+        DoubleQuote = 34,
+        Hash = 35,
+        Dollar = 36,
+        Ampersand = 38,
+        Quote = 39,
+        LeftParen = 40,
+        RightParen = 41,
+        Asterisk = 42,
+        Plus = 43,
+        Comma = 44,
+        Minus = 45,
+        Period = 46,
+        Slash = 47,
+        Alpha0 = 48,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        Alpha3 = 51,
+        Alpha4 = 52,
+        Alpha5 = 53,
+        Alpha6 = 54,
+        Alpha7 = 55,
+        Alpha8 = 56,
+        Alpha9 = 57,
+        Colon = 58,
+        Semicolon = 59,
+        Less = 60,
+        Equals = 61,
+        Greater = 62,
+        Question = 63,
+        At = 64,
+        LeftBracket = 91,
+        Backslash = 92,
+        RightBracket = 93,
+        Caret = 94,
+        Underscore = 95,
+        BackQuote = 96,
+        A = 97,
+        B = 98,
+        C = 99,
+        D = 100,
+        E = 101,
+        F = 102,
+        G = 103,
+        H = 104,
+        I = 105,
+        J = 106,
+        K = 107,
+        L = 108,
+        M = 109,
+        N = 110,
+        O = 111,
+        P = 112,
+        Q = 113,
+        R = 114,
+        S = 115,
+        T = 116,
+        U = 117,
+        V = 118,
+        W = 119,
+        X = 120,
+        Y = 121,
+        Z = 122,
+        Delete = 127,
+        Keypad0 = 256,
+        Keypad1 = 257,
+        Keypad2 = 258,
+        Keypad3 = 259,
+        Keypad4 = 260,
+        Keypad5 = 261,
+        Keypad6 = 262,
+        Keypad7 = 263,
+        Keypad8 = 264,
+        Keypad9 = 265,
+        KeypadPeriod = 266,
+        KeypadDivide = 267,
+        KeypadMultiply = 268,
+        KeypadMinus = 269,
+        KeypadPlus = 270,
+        KeypadEnter = 271,
+        KeypadEquals = 272,
+        UpArrow = 273,
+        DownArrow = 274,
+        RightArrow = 275,
+        LeftArrow = 276,
+        Insert = 277,
+        Home = 278,
+        End = 279,
+        PageUp = 280,
+        PageDown = 281,
+        F1 = 282,
+        F2 = 283,
+        F3 = 284,
+        F4 = 285,
+        F5 = 286,
+        F6 = 287,
+        F7 = 288,
+        F8 = 289,
+        F9 = 290,
+        F10 = 291,
+        F11 = 292,
+        F12 = 293,
+        Numlock = 300,
+        CapsLock = 301,
+        ScrollLock = 302,
+        RightShift = 303,
+        LeftShift = 304,
+        RightControl = 305,
+        LeftControl = 306,
+        RightAlt = 307,
+        LeftAlt = 308,
+        RightCommand = 309,
+        LeftCommand = 310,
+        LeftWindows = 311,
+        RightWindows = 312,
+        AltGr = 313,
+        Menu = 319,
+        Mouse0 = 323,
+        Mouse1 = 324,
+        Mouse2 = 325,
+        Mouse3 = 326,
+        Mouse4 = 327,
+        Mouse5 = 328,
+        Mouse6 = 329,
+    }
+
+    /// <summary>
+    /// Input as Host sets it: keys and buttons pressed with Host.Press/PressButton are down on the
+    /// next frame only; held keys stay down until released; axes keep their value (unset: 0).
+    /// </summary>
+    public static class Input
+    {
+        private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _pressedLastFrame = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> _pendingPress = new HashSet<KeyCode>();
+        private static readonly Dictionary<KeyCode, bool> _pendingHold = new Dictionary<KeyCode, bool>();
+        private static readonly HashSet<string> _buttonsDown = new HashSet<string>();
+        private static readonly HashSet<string> _pendingButtons = new HashSet<string>();
+        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
+        private static Vector3 _mousePosition;
+
+        internal static void Reset()
+        {
+            _held.Clear();
+            _down.Clear();
+            _up.Clear();
+            _pressedLastFrame.Clear();
+            _pendingPress.Clear();
+            _pendingHold.Clear();
+            _buttonsDown.Clear();
+            _pendingButtons.Clear();
+            _axes.Clear();
+            _mousePosition = Vector3.zero;
+        }
+
+        internal static void Press(KeyCode key)
+        {
+            _pendingPress.Add(key);
+        }
+
+        internal static void Hold(KeyCode key, bool held)
+        {
+            _pendingHold[key] = held;
+        }
+
+        internal static void PressButton(string name)
+        {
+            _pendingButtons.Add(name);
+        }
+
+        internal static void SetAxis(string name, float value)
+        {
+            _axes[name] = value;
+        }
+
+        internal static void SetMousePosition(Vector3 position)
+        {
+            _mousePosition = position;
+        }
+
+        /// <summary>Start of a frame: what was pressed or held since the last frame takes effect.</summary>
+        internal static void BeginFrame()
+        {
+            _down.Clear();
+            _up.Clear();
+            foreach (KeyCode key in _pressedLastFrame)
+            {
+                if (!_held.Contains(key))
+                {
+                    _up.Add(key);
+                }
+            }
+            _pressedLastFrame.Clear();
+            foreach (KeyCode key in _pendingPress)
+            {
+                if (!_held.Contains(key))
+                {
+                    _down.Add(key);
+                    _pressedLastFrame.Add(key);
+                }
+            }
+            _pendingPress.Clear();
+            foreach (var hold in _pendingHold)
+            {
+                if (hold.Value && _held.Add(hold.Key))
+                {
+                    _down.Add(hold.Key);
+                }
+                else if (!hold.Value && _held.Remove(hold.Key))
+                {
+                    _up.Add(hold.Key);
+                }
+            }
+            _pendingHold.Clear();
+            _buttonsDown.Clear();
+            foreach (string button in _pendingButtons)
+            {
+                _buttonsDown.Add(button);
+            }
+            _pendingButtons.Clear();
+        }
+
+        /// <summary>End of a frame: one-frame presses are over.</summary>
+        internal static void EndFrame()
+        {
+            _down.Clear();
+            _up.Clear();
+            _buttonsDown.Clear();
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return _down.Contains(key);
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return _down.Contains(key) || _held.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return _up.Contains(key);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return GetKeyDown(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return GetKey(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetMouseButtonUp(int button)
+        {
+            return GetKeyUp(KeyCode.Mouse0 + button);
+        }
+
+        public static bool GetButtonDown(string buttonName)
+        {
+            return _buttonsDown.Contains(buttonName);
+        }
+
+        public static bool GetButton(string buttonName)
+        {
+            return _buttonsDown.Contains(buttonName);
+        }
+
+        public static float GetAxis(string axisName)
+        {
+            float value;
+            return _axes.TryGetValue(axisName, out value) ? value : 0f;
+        }
+
+        public static float GetAxisRaw(string axisName)
+        {
+            return GetAxis(axisName);
+        }
+
+        public static bool anyKey
+        {
+            get { return _down.Count > 0 || _held.Count > 0 || _buttonsDown.Count > 0; }
+        }
+
+        public static bool anyKeyDown
+        {
+            get { return _down.Count > 0 || _buttonsDown.Count > 0; }
+        }
+
+        /// <summary>Pixels from the bottom left of the screen.</summary>
+        public static Vector3 mousePosition
+        {
+            get { return _mousePosition; }
+        }
+    }
+
+    /// <summary>A GUI event; only the mouse position (GUI space: y down from the top) is kept.</summary>
+    public class Event
+    {
+        public Vector2 mousePosition;
+
+        /// <summary>The event being handled, made from the current mouse position.</summary>
+        public static Event current
+        {
+            get
+            {
+                Vector3 mouse = Input.mousePosition;
+                return new Event { mousePosition = new Vector2(mouse.x, Screen.height - mouse.y) };
+            }
+        }
+    }
+
+    // ---- Screen and cursor ----
+
+    public enum ScreenOrientation
+    {
+        Unknown = 0,
+        Portrait = 1,
+        PortraitUpsideDown = 2,
+        LandscapeLeft = 3,
+        LandscapeRight = 4,
+        AutoRotation = 5,
+    }
+
+    public static class Screen
+    {
+        internal static int _width = 1280;
+        internal static int _height = 720;
+        internal static bool _fullScreen;
+
+        internal static void Reset()
+        {
+            _width = 1280;
+            _height = 720;
+            _fullScreen = false;
+        }
+
+        public static int width
+        {
+            get { return _width; }
+        }
+
+        public static int height
+        {
+            get { return _height; }
+        }
+
+        /// <summary>LandscapeLeft when the screen is at least as wide as tall, else Portrait.</summary>
+        public static ScreenOrientation orientation
+        {
+            get { return _width >= _height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait; }
+        }
+
+        public static bool fullScreen
+        {
+            get { return _fullScreen; }
+            set { _fullScreen = value; }
+        }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            _width = width;
+            _height = height;
+            _fullScreen = fullscreen;
+        }
+    }
+
+    public enum CursorLockMode
+    {
+        None = 0,
+        Locked = 1,
+        Confined = 2,
+    }
+
+    public static class Cursor
+    {
+        private static bool _visible = true;
+        private static CursorLockMode _lockState = CursorLockMode.None;
+
+        internal static void Reset()
+        {
+            _visible = true;
+            _lockState = CursorLockMode.None;
+        }
+
+        public static bool visible
+        {
+            get { return _visible; }
+            set { _visible = value; }
+        }
+
+        public static CursorLockMode lockState
+        {
+            get { return _lockState; }
+            set { _lockState = value; }
+        }
+    }
+
+    // ---- Application ----
+
+    /// <summary>The player: always playing; levels are those added with Host.AddLevel, loaded at the end of the frame.</summary>
+    public static class Application
+    {
+        internal static string _loadedLevelName = "";
+        internal static int _loadedLevel = -1;
+
+        internal static void Reset()
+        {
+            _loadedLevelName = "";
+            _loadedLevel = -1;
+        }
+
+        public static bool isPlaying
+        {
+            get { return true; }
+        }
+
+        public static bool isEditor
+        {
+            get { return false; }
+        }
+
+        public static string loadedLevelName
+        {
+            get { return _loadedLevelName; }
+        }
+
+        /// <summary>The loaded level's build index (its order in Host.AddLevel), -1 when not one of them.</summary>
+        public static int loadedLevel
+        {
+            get { return _loadedLevel; }
+        }
+
+        public static int levelCount
+        {
+            get { return Host.LevelCount; }
+        }
+
+        public static void LoadLevel(string name)
+        {
+            Host.RequestLevel(name);
+        }
+
+        public static void LoadLevel(int index)
+        {
+            Host.RequestLevel(index);
+        }
+
+        public static void LoadLevelAsync(string name)
+        {
+            Host.RequestLevel(name);
+        }
+
+        public static void LoadLevelAsync(int index)
+        {
+            Host.RequestLevel(index);
+        }
+
+        public static void Quit()
+        {
+            Debug.Log("Application.Quit");
+        }
+    }
+
+    // ---- Debug ----
+
+    /// <summary>Writes to the console; never throws.</summary>
+    public static class Debug
+    {
+        private static void Write(string level, object message)
+        {
+            try
+            {
+                string text = message == null ? "Null" : message.ToString();
+                Console.WriteLine(level == null ? text : level + ": " + text);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static void Log(object message)
+        {
+            Write(null, message);
+        }
+
+        public static void Log(object message, Object context)
+        {
+            Write(null, message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write("Warning", message);
+        }
+
+        public static void LogWarning(object message, Object context)
+        {
+            Write("Warning", message);
+        }
+
+        public static void LogError(object message)
+        {
+            Write("Error", message);
+        }
+
+        public static void LogError(object message, Object context)
+        {
+            Write("Error", message);
+        }
+
+        public static void LogException(Exception exception)
+        {
+            Write("Exception", exception);
+        }
+
+        public static void LogFormat(string format, params object[] args)
+        {
+            Write(null, SafeFormat(format, args));
+        }
+
+        public static void LogWarningFormat(string format, params object[] args)
+        {
+            Write("Warning", SafeFormat(format, args));
+        }
+
+        public static void LogErrorFormat(string format, params object[] args)
+        {
+            Write("Error", SafeFormat(format, args));
+        }
+
+        private static string SafeFormat(string format, object[] args)
+        {
+            try
+            {
+                return string.Format(format, args);
+            }
+            catch (Exception)
+            {
+                return format;
+            }
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end)
+        {
+        }
+
+        public static void DrawLine(Vector3 start, Vector3 end, Color color)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir)
+        {
+        }
+
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+        {
+        }
+    }
+
+    // ---- Layers ----
+
+    /// <summary>A layer bit mask; layer names come from ProjectSettings/TagManager.asset.</summary>
+    public struct LayerMask
+    {
+        private int m_Mask;
+        private static string[] _names;
+
+        public int value
+        {
+            get { return m_Mask; }
+            set { m_Mask = value; }
+        }
+
+        public static implicit operator int(LayerMask mask)
+        {
+            return mask.m_Mask;
+        }
+
+        public static implicit operator LayerMask(int intVal)
+        {
+            LayerMask mask;
+            mask.m_Mask = intVal;
+            return mask;
+        }
+
+        /// <summary>The layer's index, -1 for a name the project does not have.</summary>
+        public static int NameToLayer(string layerName)
+        {
+            if (string.IsNullOrEmpty(layerName))
+            {
+                return -1;
+            }
+            string[] names = Names();
+            for (int i = 0; i < names.Length; i++)
+            {
+                if (names[i] == layerName)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
+        public static string LayerToName(int layer)
+        {
+            string[] names = Names();
+            return layer >= 0 && layer < names.Length ? names[layer] : "";
+        }
+
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames)
+            {
+                int layer = NameToLayer(n);
+                if (layer >= 0)
+                {
+                    mask |= 1 << layer;
+                }
+            }
+            return mask;
+        }
+
+        private static string[] Names()
+        {
+            if (_names == null)
+            {
+                _names = LoadNames();
+            }
+            return _names;
+        }
+
+        /// <summary>Reads the "layers:" list of the first ProjectSettings/TagManager.asset above the program's folder or the current one.</summary>
+        private static string[] LoadNames()
+        {
+            var names = new string[32];
+            string file = FindTagManager();
+            if (file == null)
+            {
+                Debug.LogWarning("LayerMask: ProjectSettings/TagManager.asset not found; only built-in layers are known.");
+                names[0] = "Default";
+                names[1] = "TransparentFX";
+                names[2] = "Ignore Raycast";
+                names[4] = "Water";
+                names[5] = "UI";
+                return names;
+            }
+            string[] lines = File.ReadAllLines(file);
+            int index = -1;
+            foreach (string raw in lines)
+            {
+                string line = raw.Trim();
+                if (index < 0)
+                {
+                    if (line == "layers:")
+                    {
+                        index = 0;
+                    }
+                    continue;
+                }
+                if (!line.StartsWith("-") || index >= 32)
+                {
+                    break;
+                }
+                names[index] = line.Substring(1).Trim();
+                index++;
+            }
+            return names;
+        }
+
+        private static string FindTagManager()
+        {
+            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+            {
+                for (DirectoryInfo dir = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start); dir != null; dir = dir.Parent)
+                {
+                    string candidate = Path.Combine(dir.FullName, "ProjectSettings", "TagManager.asset");
+                    if (File.Exists(candidate))
+                    {
+                        return candidate;
+                    }
+                }
+            }
+            return null;
+        }
+    }
+
+    // ---- Assets ----
+
+    /// <summary>Assets added with Host.AddResource, found by their path.</summary>
+    public static class Resources
+    {
+        private static readonly List<KeyValuePair<string, Object>> _assets = new List<KeyValuePair<string, Object>>();
+
+        internal static void Reset()
+        {
+            _assets.Clear();
+        }
+
+        internal static void Add(string path, Object asset)
+        {
+            _assets.Add(new KeyValuePair<string, Object>(Normalize(path), asset));
+        }
+
+        private static string Normalize(string path)
+        {
+            return (path ?? "").Replace('\\', '/').Trim('/');
+        }
+
+        private static bool IsUnder(string assetPath, string folder)
+        {
+            return folder.Length == 0
+                || string.Equals(assetPath, folder, StringComparison.OrdinalIgnoreCase)
+                || assetPath.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>The assets of systemTypeInstance added at path or under that folder, in the order added.</summary>
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            string folder = Normalize(path);
+            var result = new List<Object>();
+            foreach (var entry in _assets)
+            {
+                if (IsUnder(entry.Key, folder) && entry.Value && systemTypeInstance.IsInstanceOfType(entry.Value))
+                {
+                    result.Add(entry.Value);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static Object[] LoadAll(string path)
+        {
+            return LoadAll(path, typeof(Object));
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            Object[] all = LoadAll(path, typeof(T));
+            var result = new T[all.Length];
+            for (int i = 0; i < all.Length; i++)
+            {
+                result[i] = (T)all[i];
+            }
+            return result;
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = Normalize(path);
+            foreach (var entry in _assets)
+            {
+                if (string.Equals(entry.Key, key, StringComparison.OrdinalIgnoreCase) && entry.Value && systemTypeInstance.IsInstanceOfType(entry.Value))
+                {
+                    return entry.Value;
+                }
+            }
+            return null;
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+    }
+
+    /// <summary>A data asset made by script; CreateInstance sends it Awake and OnEnable.</summary>
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var instance = (ScriptableObject)Cloner.CreateInstance(type);
+            Host.Call(instance, "Awake", null, false);
+            Host.Call(instance, "OnEnable", null, false);
+            return instance;
+        }
+    }
+
+    /// <summary>A text file asset.</summary>
+    public class TextAsset : Object
+    {
+        private string _text = "";
+
+        public TextAsset()
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            _text = text ?? "";
+        }
+
+        public string text
+        {
+            get { return _text; }
+        }
+
+        public byte[] bytes
+        {
+            get { return Encoding.UTF8.GetBytes(_text); }
+        }
+
+        public override string ToString()
+        {
+            return _text;
+        }
+    }
+
+    // ---- Coroutines ----
+
+    public class YieldInstruction
+    {
+    }
+
+    /// <summary>Suspends a coroutine for this many seconds of scaled game time.</summary>
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float _seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            _seconds = seconds;
+        }
+    }
+
+    /// <summary>A running coroutine (from MonoBehaviour.StartCoroutine); yield it to wait for it to finish.</summary>
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour _owner;
+        internal readonly IEnumerator _routine;
+        internal bool _done;
+        internal int _resumeFrame;
+        internal double _resumeTime;
+        internal Coroutine _waitFor;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            _owner = owner;
+            _routine = routine;
+        }
+
+        internal void Finish()
+        {
+            _done = true;
+            _waitFor = null;
+            _owner._coroutines.Remove(this);
+        }
+    }
+}

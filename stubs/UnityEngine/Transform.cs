@@ -1,0 +1,444 @@
+// Stand-in for Unity's Transform and RectTransform: a local pose (position, rotation, scale)
+// under an optional parent, with the world pose and the point/direction conversions worked out
+// through the parent chain. Setting the parent keeps the world pose unless asked otherwise.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Vector3 _localPosition = Vector3.zero;
+        internal Quaternion _localRotation = Quaternion.identity;
+        internal Vector3 _localScale = Vector3.one;
+        [NonSerialized] internal Transform _parent;
+        [NonSerialized] internal List<Transform> _children = new List<Transform>();
+
+        protected Transform()
+        {
+        }
+
+        // ---- Local pose ----
+
+        public Vector3 localPosition
+        {
+            get { return _localPosition; }
+            set { _localPosition = value; }
+        }
+
+        public Quaternion localRotation
+        {
+            get { return _localRotation; }
+            set { _localRotation = value; }
+        }
+
+        public Vector3 localScale
+        {
+            get { return _localScale; }
+            set { _localScale = value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return _localRotation.eulerAngles; }
+            set { _localRotation = Quaternion.Euler(value); }
+        }
+
+        // ---- World pose ----
+
+        public Vector3 position
+        {
+            get { return (object)_parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
+            set { _localPosition = (object)_parent == null ? value : _parent.InverseTransformPoint(value); }
+        }
+
+        public Quaternion rotation
+        {
+            get { return (object)_parent == null ? _localRotation : _parent.rotation * _localRotation; }
+            set { _localRotation = (object)_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        /// <summary>The world scale (parent scales multiplied through, ignoring skew).</summary>
+        public Vector3 lossyScale
+        {
+            get { return (object)_parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
+        }
+
+        public Vector3 forward
+        {
+            get { return rotation * Vector3.forward; }
+            set { rotation = Quaternion.LookRotation(value); }
+        }
+
+        public Vector3 right
+        {
+            get { return rotation * Vector3.right; }
+            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        }
+
+        public Vector3 up
+        {
+            get { return rotation * Vector3.up; }
+            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
+                return (object)_parent == null ? local : _parent.localToWorldMatrix * local;
+            }
+        }
+
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                // (T R S)^-1 = S^-1 R^-1 T^-1, then the parent's world-to-local before it.
+                Vector3 inverseScale = new Vector3(Inverse(_localScale.x), Inverse(_localScale.y), Inverse(_localScale.z));
+                Matrix4x4 inverseLocal = Matrix4x4.Scale(inverseScale)
+                    * Matrix4x4.Rotate(Quaternion.Inverse(_localRotation))
+                    * Matrix4x4.Translate(-_localPosition);
+                return (object)_parent == null ? inverseLocal : inverseLocal * _parent.worldToLocalMatrix;
+            }
+        }
+
+        private static float Inverse(float f)
+        {
+            return f == 0f ? 0f : 1f / f;
+        }
+
+        private static Vector3 Divide(Vector3 v, Vector3 s)
+        {
+            return new Vector3(v.x * Inverse(s.x), v.y * Inverse(s.y), v.z * Inverse(s.z));
+        }
+
+        // ---- Conversions ----
+
+        public Vector3 TransformPoint(Vector3 position)
+        {
+            Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, position);
+            return (object)_parent == null ? p : _parent.TransformPoint(p);
+        }
+
+        public Vector3 TransformPoint(float x, float y, float z)
+        {
+            return TransformPoint(new Vector3(x, y, z));
+        }
+
+        public Vector3 InverseTransformPoint(Vector3 position)
+        {
+            Vector3 p = (object)_parent == null ? position : _parent.InverseTransformPoint(position);
+            return Divide(Quaternion.Inverse(_localRotation) * (p - _localPosition), _localScale);
+        }
+
+        public Vector3 TransformDirection(Vector3 direction)
+        {
+            return rotation * direction;
+        }
+
+        public Vector3 TransformDirection(float x, float y, float z)
+        {
+            return TransformDirection(new Vector3(x, y, z));
+        }
+
+        public Vector3 InverseTransformDirection(Vector3 direction)
+        {
+            return Quaternion.Inverse(rotation) * direction;
+        }
+
+        public Vector3 TransformVector(Vector3 vector)
+        {
+            Vector3 v = _localRotation * Vector3.Scale(_localScale, vector);
+            return (object)_parent == null ? v : _parent.TransformVector(v);
+        }
+
+        public Vector3 InverseTransformVector(Vector3 vector)
+        {
+            Vector3 v = (object)_parent == null ? vector : _parent.InverseTransformVector(vector);
+            return Divide(Quaternion.Inverse(_localRotation) * v, _localScale);
+        }
+
+        // ---- Moving ----
+
+        /// <summary>Moves along the transform's own axes.</summary>
+        public void Translate(Vector3 translation)
+        {
+            position = position + TransformDirection(translation);
+        }
+
+        public void Translate(float x, float y, float z)
+        {
+            Translate(new Vector3(x, y, z));
+        }
+
+        /// <summary>Moves along relativeTo's axes (world axes when null).</summary>
+        public void Translate(Vector3 translation, Transform relativeTo)
+        {
+            position = position + ((object)relativeTo != null ? relativeTo.TransformDirection(translation) : translation);
+        }
+
+        /// <summary>Turns about the transform's own axes by these Euler angles (degrees).</summary>
+        public void Rotate(Vector3 eulers)
+        {
+            _localRotation = _localRotation * Quaternion.Euler(eulers);
+        }
+
+        public void Rotate(float xAngle, float yAngle, float zAngle)
+        {
+            Rotate(new Vector3(xAngle, yAngle, zAngle));
+        }
+
+        /// <summary>Turns about a local axis by angle degrees.</summary>
+        public void Rotate(Vector3 axis, float angle)
+        {
+            _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
+        }
+
+        /// <summary>Turns about a world axis through a world point.</summary>
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+
+        public void LookAt(Transform target)
+        {
+            LookAt(target.position, Vector3.up);
+        }
+
+        public void LookAt(Transform target, Vector3 worldUp)
+        {
+            LookAt(target.position, worldUp);
+        }
+
+        public void LookAt(Vector3 worldPosition)
+        {
+            LookAt(worldPosition, Vector3.up);
+        }
+
+        /// <summary>Points forward at worldPosition, with up toward worldUp.</summary>
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 direction = worldPosition - position;
+            if (direction.sqrMagnitude < 1e-10f)
+            {
+                return;
+            }
+            rotation = Quaternion.LookRotation(direction, worldUp);
+        }
+
+        // ---- Hierarchy ----
+
+        public Transform parent
+        {
+            get { return _parent; }
+            set { SetParent(value, true); }
+        }
+
+        public Transform root
+        {
+            get
+            {
+                Transform t = this;
+                while ((object)t._parent != null)
+                {
+                    t = t._parent;
+                }
+                return t;
+            }
+        }
+
+        public int childCount
+        {
+            get { return _children.Count; }
+        }
+
+        public Transform GetChild(int index)
+        {
+            if (index < 0 || index >= _children.Count)
+            {
+                throw new UnityException("Transform child out of bounds");
+            }
+            return _children[index];
+        }
+
+        public void SetParent(Transform parent)
+        {
+            SetParent(parent, true);
+        }
+
+        /// <summary>Moves under parent (null: to the root); keeps the world pose when worldPositionStays.</summary>
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (ReferenceEquals(parent, _parent))
+            {
+                return;
+            }
+            for (Transform t = parent; (object)t != null; t = t._parent)
+            {
+                if (ReferenceEquals(t, this))
+                {
+                    Debug.LogError("SetParent: cannot parent " + name + " under itself or its own child.");
+                    return;
+                }
+            }
+            Vector3 worldPosition = position;
+            Quaternion worldRotation = rotation;
+            Vector3 worldScale = lossyScale;
+            AttachTo(parent);
+            if (worldPositionStays)
+            {
+                rotation = worldRotation;
+                position = worldPosition;
+                _localScale = (object)_parent == null ? worldScale : Divide(worldScale, _parent.lossyScale);
+            }
+            Host.SyncTree(_gameObject);
+        }
+
+        /// <summary>Changes the parent link only (no pose change, no messages).</summary>
+        internal void AttachTo(Transform parent)
+        {
+            if ((object)_parent != null)
+            {
+                _parent._children.Remove(this);
+            }
+            _parent = parent;
+            if ((object)parent != null)
+            {
+                parent._children.Add(this);
+            }
+        }
+
+        public void DetachChildren()
+        {
+            foreach (Transform child in _children.ToArray())
+            {
+                child.SetParent(null, true);
+            }
+        }
+
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; (object)t != null; t = t._parent)
+            {
+                if (ReferenceEquals(t, parent))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>A descendant by name or "a/b" path, or null.</summary>
+        public Transform Find(string name)
+        {
+            Transform current = this;
+            foreach (string part in name.Split('/'))
+            {
+                Transform next = null;
+                foreach (Transform child in current._children)
+                {
+                    if (child.name == part)
+                    {
+                        next = child;
+                        break;
+                    }
+                }
+                if ((object)next == null)
+                {
+                    return null;
+                }
+                current = next;
+            }
+            return current;
+        }
+
+        public int GetSiblingIndex()
+        {
+            return (object)_parent == null ? 0 : _parent._children.IndexOf(this);
+        }
+
+        public void SetAsLastSibling()
+        {
+            if ((object)_parent != null)
+            {
+                _parent._children.Remove(this);
+                _parent._children.Add(this);
+            }
+        }
+
+        public void SetAsFirstSibling()
+        {
+            if ((object)_parent != null)
+            {
+                _parent._children.Remove(this);
+                _parent._children.Insert(0, this);
+            }
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return _children.ToArray().GetEnumerator();
+        }
+    }
+
+    /// <summary>A UI element's transform: a Transform with a size and anchors (no layout is done).</summary>
+    public sealed class RectTransform : Transform
+    {
+        internal Vector2 _sizeDelta = new Vector2(100f, 100f);
+        internal Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
+        internal Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
+        internal Vector2 _pivot = new Vector2(0.5f, 0.5f);
+
+        public RectTransform()
+        {
+        }
+
+        /// <summary>The local x and y (anchors are not laid out, so this is the local position).</summary>
+        public Vector2 anchoredPosition
+        {
+            get { return new Vector2(localPosition.x, localPosition.y); }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
+
+        public Vector2 sizeDelta
+        {
+            get { return _sizeDelta; }
+            set { _sizeDelta = value; }
+        }
+
+        public Vector2 anchorMin
+        {
+            get { return _anchorMin; }
+            set { _anchorMin = value; }
+        }
+
+        public Vector2 anchorMax
+        {
+            get { return _anchorMax; }
+            set { _anchorMax = value; }
+        }
+
+        public Vector2 pivot
+        {
+            get { return _pivot; }
+            set { _pivot = value; }
+        }
+
+        /// <summary>The local rectangle: sizeDelta placed around the pivot.</summary>
+        public Rect rect
+        {
+            get { return new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y); }
+        }
+    }
+}
