@@ -174,6 +174,7 @@ namespace UnityEngine
             _components.Add(component);
             if (component is MonoBehaviour)
             {
+                Cloner.FillDefaults(component);
                 Host.SyncComponent((MonoBehaviour)component);
             }
             return component;

@@ -398,6 +398,32 @@ namespace UnityEngine
             return rules;
         }
 
+        /// <summary>As Unity's serializer does for a new script component: serialized arrays, lists and
+        /// strings left null become empty, and [Serializable] class values are made.</summary>
+        internal static void FillDefaults(Component component)
+        {
+            foreach (FieldRule rule in RulesFor(component.GetType()))
+            {
+                Type t = rule.Field.FieldType;
+                if (rule.Engine || rule.Field.GetValue(component) != null)
+                {
+                    continue;
+                }
+                if (t.IsArray)
+                {
+                    rule.Field.SetValue(component, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t == typeof(string))
+                {
+                    rule.Field.SetValue(component, string.Empty);
+                }
+                else if (IsListType(t) || (IsSerializableMarked(t) && t.IsClass && !typeof(Object).IsAssignableFrom(t)))
+                {
+                    rule.Field.SetValue(component, Activator.CreateInstance(t, true));
+                }
+            }
+        }
+
         private static bool IsSerializedScriptField(FieldInfo f)
         {
             if (f.IsInitOnly || f.IsStatic)
