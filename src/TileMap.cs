@@ -283,7 +283,7 @@ public class TileMap : MonoBehaviour
             {
                 rect.xMin = p.x - TileSize * 0.5f;
             }
-            else if (p.x + TileSize * 0.5f > rect.xMax)
+            if (p.x + TileSize * 0.5f > rect.xMax)
             {
                 rect.xMax = p.x + TileSize * 0.5f;
             }
@@ -292,7 +292,7 @@ public class TileMap : MonoBehaviour
             {
                 rect.yMin = p.z - TileSize * 0.5f;
             }
-            else if (p.z + TileSize * 0.5f > rect.yMax)
+            if (p.z + TileSize * 0.5f > rect.yMax)
             {
                 rect.yMax = p.z + TileSize * 0.5f;
             }
