@@ -80,10 +80,14 @@ public class EntityController : VoxelAnimController
         base.Start();
 
         // Only enter Base if nothing set a state earlier, so a state such as Sleep chosen before
-        // Start is kept.
+        // Start is kept; it is entered again now that its animation is loaded.
         if (StateMachine.CurrentState == null)
         {
             StateMachine.ChangeState((int)EntityStateId.Base);
+        }
+        else
+        {
+            StateMachine.ChangeState(StateMachine.CurrentStateId);
         }
     }
 

@@ -772,13 +772,9 @@ public class GameManager : Singleton<GameManager>
     {
         if (AvailableDronePickups.Count > 0)
         {
-            // Shuffles by sorting with a random comparer, then takes and removes the first item so
-            // no pickup is handed out twice.
-            AvailableDronePickups.Sort(delegate (GameObject pickup1, GameObject pickup2)
-            {
-                return Random.Range(-int.MaxValue, int.MaxValue);
-            });
-            var pickup = AvailableDronePickups[0];
+            // Takes and removes a random item so no pickup is handed out twice (sorting with a
+            // random comparer throws on a long list).
+            var pickup = AvailableDronePickups[Random.Range(0, AvailableDronePickups.Count)];
             AvailableDronePickups.Remove(pickup);
 
             return pickup;

@@ -126,6 +126,11 @@ public class VoxelAnimController : MonoBehaviour
 
     public bool HasAnimation(AnimId animId)
     {
+        // None before Start has loaded them (a state may be entered before Start).
+        if (_voxelAnimations == null)
+        {
+            return false;
+        }
         foreach (var voxelAnimation in _voxelAnimations)
         {
             if (voxelAnimation.AnimId == animId)
