@@ -16,7 +16,7 @@ public class LockOnPlayerBehavior : AiBehavior
     private LightFlashToBeatEffect _lightFlashToBeatEffect;
 
 
-    private void Start()
+    private void Awake()
     {
         _playerGameObject = GameObject.FindGameObjectWithTag(Const.Tag.Player);
         _lightFlashToBeatEffect = GetComponentInChildren<LightFlashToBeatEffect>();
