@@ -19,11 +19,6 @@ namespace UnityEngine
             get { return _samples; }
         }
 
-        public int channels
-        {
-            get { return _channels; }
-        }
-
         public int frequency
         {
             get { return _frequency; }
@@ -57,24 +52,6 @@ namespace UnityEngine
             clip._frequency = frequency;
             clip._data = new float[lengthSamples * channels];
             return clip;
-        }
-
-        /// <summary>
-        /// Fills data with interleaved samples starting at frame offsetSamples; a read past the end
-        /// wraps to the start of the clip.
-        /// </summary>
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (data == null || _data.Length == 0)
-            {
-                return false;
-            }
-            int start = Wrap(offsetSamples * _channels);
-            for (int i = 0; i < data.Length; i++)
-            {
-                data[i] = _data[(start + i) % _data.Length];
-            }
-            return true;
         }
 
         /// <summary>

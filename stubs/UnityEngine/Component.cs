@@ -115,20 +115,6 @@ namespace UnityEngine
             return _gameObject.GetComponentsInChildren(type, includeInactive);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return _gameObject.GetComponentInParent<T>();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            _gameObject.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            _gameObject.SendMessage(methodName, value);
-        }
     }
 
     public class Behaviour : Component
@@ -154,10 +140,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
-        {
-            get { return _enabled && (object)_gameObject != null && _gameObject.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -187,25 +169,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Finish();
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in _coroutines.ToArray())
-            {
-                if (ReferenceEquals(c._routine, routine))
-                {
-                    c.Finish();
-                }
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in _coroutines.ToArray())
@@ -215,9 +178,5 @@ namespace UnityEngine
             _coroutines.Clear();
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

@@ -61,30 +61,10 @@ namespace UnityEngine
             get { return _deltaTime; }
         }
 
-        public static float unscaledDeltaTime
-        {
-            get { return _unscaledDeltaTime; }
-        }
-
-        public static float smoothDeltaTime
-        {
-            get { return _deltaTime; }
-        }
-
         /// <summary>Scaled game time since Host.Reset.</summary>
         public static float time
         {
             get { return (float)_time; }
-        }
-
-        public static float unscaledTime
-        {
-            get { return (float)_unscaledTime; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)_unscaledTime; }
         }
 
         public static float timeSinceLevelLoad
@@ -98,10 +78,6 @@ namespace UnityEngine
             set { _timeScale = value < 0f ? 0f : value; }
         }
 
-        public static int frameCount
-        {
-            get { return _frameCount; }
-        }
     }
 
     // ---- Input ----
@@ -358,32 +334,12 @@ namespace UnityEngine
             return _down.Contains(key) || _held.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return _up.Contains(key);
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return GetKeyDown(KeyCode.Mouse0 + button);
         }
 
-        public static bool GetMouseButton(int button)
-        {
-            return GetKey(KeyCode.Mouse0 + button);
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
-
         public static bool GetButtonDown(string buttonName)
-        {
-            return _buttonsDown.Contains(buttonName);
-        }
-
-        public static bool GetButton(string buttonName)
         {
             return _buttonsDown.Contains(buttonName);
         }
@@ -392,21 +348,6 @@ namespace UnityEngine
         {
             float value;
             return _axes.TryGetValue(axisName, out value) ? value : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
-        public static bool anyKey
-        {
-            get { return _down.Count > 0 || _held.Count > 0 || _buttonsDown.Count > 0; }
-        }
-
-        public static bool anyKeyDown
-        {
-            get { return _down.Count > 0 || _buttonsDown.Count > 0; }
         }
 
         /// <summary>Pixels from the bottom left of the screen.</summary>
@@ -479,12 +420,6 @@ namespace UnityEngine
             set { _fullScreen = value; }
         }
 
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            _width = width;
-            _height = height;
-            _fullScreen = fullscreen;
-        }
     }
 
     public enum CursorLockMode
@@ -537,25 +472,9 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
         public static string loadedLevelName
         {
             get { return _loadedLevelName; }
-        }
-
-        /// <summary>The loaded level's build index (its order in Host.AddLevel), -1 when not one of them.</summary>
-        public static int loadedLevel
-        {
-            get { return _loadedLevel; }
-        }
-
-        public static int levelCount
-        {
-            get { return Host.LevelCount; }
         }
 
         public static void LoadLevel(string name)
@@ -578,10 +497,6 @@ namespace UnityEngine
             Host.RequestLevel(index);
         }
 
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-        }
     }
 
     // ---- Debug ----
@@ -631,26 +546,6 @@ namespace UnityEngine
             Write("Error", message);
         }
 
-        public static void LogException(Exception exception)
-        {
-            Write("Exception", exception);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(null, SafeFormat(format, args));
-        }
-
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            Write("Warning", SafeFormat(format, args));
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            Write("Error", SafeFormat(format, args));
-        }
-
         private static string SafeFormat(string format, object[] args)
         {
             try
@@ -663,21 +558,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DrawLine(Vector3 start, Vector3 end)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color)
-        {
-        }
     }
 
     // ---- Layers ----
@@ -722,26 +602,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            string[] names = Names();
-            return layer >= 0 && layer < names.Length ? names[layer] : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer >= 0)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
 
         private static string[] Names()
@@ -868,45 +728,11 @@ namespace UnityEngine
             return result;
         }
 
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            string key = Normalize(path);
-            foreach (var entry in _assets)
-            {
-                if (string.Equals(entry.Key, key, StringComparison.OrdinalIgnoreCase) && entry.Value && systemTypeInstance.IsInstanceOfType(entry.Value))
-                {
-                    return entry.Value;
-                }
-            }
-            return null;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
     }
 
     /// <summary>A data asset made by script; CreateInstance sends it Awake and OnEnable.</summary>
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            var instance = (ScriptableObject)Cloner.CreateInstance(type);
-            Host.Call(instance, "Awake", null, false);
-            Host.Call(instance, "OnEnable", null, false);
-            return instance;
-        }
     }
 
     /// <summary>A text file asset.</summary>
@@ -926,11 +752,6 @@ namespace UnityEngine
         public string text
         {
             get { return _text; }
-        }
-
-        public byte[] bytes
-        {
-            get { return Encoding.UTF8.GetBytes(_text); }
         }
 
         public override string ToString()

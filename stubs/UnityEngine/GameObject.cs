@@ -346,33 +346,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; (object)t != null; t = t._parent)
-            {
-                if (!t._gameObject.activeInHierarchy)
-                {
-                    continue;
-                }
-                T found = t._gameObject.GetComponent<T>();
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            Host.Send(this, methodName, null, false);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            Host.Send(this, methodName, value, true);
-        }
-
         // ---- Finding scene objects ----
 
         /// <summary>The first active scene object with this name.</summary>
@@ -406,17 +379,5 @@ namespace UnityEngine
             return FindGameObjectWithTag(tag);
         }
 
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var result = new List<GameObject>();
-            foreach (GameObject go in Host.LiveObjects())
-            {
-                if (go._tag == tag)
-                {
-                    result.Add(go);
-                }
-            }
-            return result.ToArray();
-        }
     }
 }

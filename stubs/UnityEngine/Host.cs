@@ -178,11 +178,6 @@ namespace UnityEngine
             Input.SetAxis(name, value);
         }
 
-        public static void SetMousePosition(Vector3 position)
-        {
-            Input.SetMousePosition(position);
-        }
-
         public static void SetScreen(int width, int height)
         {
             Screen._width = width;

@@ -43,11 +43,6 @@ namespace UnityEngine
             _name = value ?? "";
         }
 
-        public int GetInstanceID()
-        {
-            return _instanceId;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -183,20 +178,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             Host.DestroyNow(obj);
-        }
-
-        /// <summary>Keeps the object's root GameObject through level loads.</summary>
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject;
-            if ((object)go == null && target is Component)
-            {
-                go = ((Component)target)._gameObject;
-            }
-            if ((object)go != null)
-            {
-                go.transform.root.gameObject._dontDestroyOnLoad = true;
-            }
         }
 
         // ---- Find ----

@@ -98,22 +98,10 @@ namespace UnityEngine
             set { _maxParticles = Math.Max(0, value); }
         }
 
-        /// <summary>Start playing on the first frame in the scene.</summary>
-        public bool playOnAwake
-        {
-            get { return _playOnAwake; }
-            set { _playOnAwake = value; }
-        }
-
         /// <summary>From Play until Stop, or until a system that does not loop has finished its duration and its particles.</summary>
         public bool isPlaying
         {
             get { return _playing; }
-        }
-
-        public int particleCount
-        {
-            get { return _particles.Count; }
         }
 
         /// <summary>Starts a new emission cycle unless already playing.</summary>

@@ -64,11 +64,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 ClosestPointOnBounds(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
-        }
-
         internal int PhysicsId
         {
             get
@@ -116,7 +111,6 @@ namespace UnityEngine
         public bool useGravity = true;
         public float drag;
         public float angularDrag = 0.05f;
-        public float mass = 1f;
 
         public Vector3 position
         {
@@ -130,15 +124,6 @@ namespace UnityEngine
             set { transform.rotation = value; }
         }
 
-        public void MovePosition(Vector3 position)
-        {
-            transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rotation)
-        {
-            transform.rotation = rotation;
-        }
     }
 
     public struct RaycastHit
@@ -156,11 +141,7 @@ namespace UnityEngine
             m_Distance = distance;
         }
 
-        public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
     }
 
@@ -173,10 +154,8 @@ namespace UnityEngine
             m_Collider = other;
         }
 
-        public Collider collider { get { return m_Collider; } }
         public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
     }
 
     public static class Physics

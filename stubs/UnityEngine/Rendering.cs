@@ -180,11 +180,6 @@ namespace UnityEngine
             _pixels[Index(x, y)] = color;
         }
 
-        /// <summary>Uploads the pixels to the graphics card in Unity; the pixels are already in place here.</summary>
-        public void Apply()
-        {
-        }
-
         private int Index(int x, int y)
         {
             x = ((x % _width) + _width) % _width;
@@ -460,18 +455,6 @@ namespace UnityEngine
         {
             get { return _fieldOfView; }
             set { _fieldOfView = value; }
-        }
-
-        public float nearClipPlane
-        {
-            get { return _nearClipPlane; }
-            set { _nearClipPlane = value; }
-        }
-
-        public float farClipPlane
-        {
-            get { return _farClipPlane; }
-            set { _farClipPlane = value; }
         }
 
         /// <summary>Width over height: of the pixel rect unless set.</summary>

@@ -39,12 +39,6 @@ namespace UnityEngine
             set { _localScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
         // ---- World pose ----
 
         public Vector3 position
@@ -57,12 +51,6 @@ namespace UnityEngine
         {
             get { return (object)_parent == null ? _localRotation : _parent.rotation * _localRotation; }
             set { _localRotation = (object)_parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         /// <summary>The world scale (parent scales multiplied through, ignoring skew).</summary>
@@ -87,15 +75,6 @@ namespace UnityEngine
         {
             get { return rotation * Vector3.up; }
             set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-        }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-                return (object)_parent == null ? local : _parent.localToWorldMatrix * local;
-            }
         }
 
         public Matrix4x4 worldToLocalMatrix
@@ -150,23 +129,6 @@ namespace UnityEngine
             return TransformDirection(new Vector3(x, y, z));
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = _localRotation * Vector3.Scale(_localScale, vector);
-            return (object)_parent == null ? v : _parent.TransformVector(v);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            Vector3 v = (object)_parent == null ? vector : _parent.InverseTransformVector(vector);
-            return Divide(Quaternion.Inverse(_localRotation) * v, _localScale);
-        }
-
         // ---- Moving ----
 
         /// <summary>Moves along the transform's own axes.</summary>
@@ -203,14 +165,6 @@ namespace UnityEngine
             _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
         }
 
-        /// <summary>Turns about a world axis through a world point.</summary>
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Transform target)
         {
             LookAt(target.position, Vector3.up);
@@ -243,19 +197,6 @@ namespace UnityEngine
         {
             get { return _parent; }
             set { SetParent(value, true); }
-        }
-
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while ((object)t._parent != null)
-                {
-                    t = t._parent;
-                }
-                return t;
-            }
         }
 
         public int childCount
@@ -319,26 +260,6 @@ namespace UnityEngine
             }
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform child in _children.ToArray())
-            {
-                child.SetParent(null, true);
-            }
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; (object)t != null; t = t._parent)
-            {
-                if (ReferenceEquals(t, parent))
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         /// <summary>A descendant by name or "a/b" path, or null.</summary>
         public Transform Find(string name)
         {
@@ -363,29 +284,6 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex()
-        {
-            return (object)_parent == null ? 0 : _parent._children.IndexOf(this);
-        }
-
-        public void SetAsLastSibling()
-        {
-            if ((object)_parent != null)
-            {
-                _parent._children.Remove(this);
-                _parent._children.Add(this);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            if ((object)_parent != null)
-            {
-                _parent._children.Remove(this);
-                _parent._children.Insert(0, this);
-            }
-        }
-
         public IEnumerator GetEnumerator()
         {
             return _children.ToArray().GetEnumerator();
@@ -402,37 +300,6 @@ namespace UnityEngine
 
         public RectTransform()
         {
-        }
-
-        /// <summary>The local x and y (anchors are not laid out, so this is the local position).</summary>
-        public Vector2 anchoredPosition
-        {
-            get { return new Vector2(localPosition.x, localPosition.y); }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Vector2 sizeDelta
-        {
-            get { return _sizeDelta; }
-            set { _sizeDelta = value; }
-        }
-
-        public Vector2 anchorMin
-        {
-            get { return _anchorMin; }
-            set { _anchorMin = value; }
-        }
-
-        public Vector2 anchorMax
-        {
-            get { return _anchorMax; }
-            set { _anchorMax = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return _pivot; }
-            set { _pivot = value; }
         }
 
         /// <summary>The local rectangle: sizeDelta placed around the pivot.</summary>
