@@ -77,6 +77,5 @@ namespace UnityEngine.Serialization
         {
             m_oldName = oldName;
         }
-
     }
 }

@@ -114,7 +114,6 @@ namespace UnityEngine
         {
             return _gameObject.GetComponentsInChildren(type, includeInactive);
         }
-
     }
 
     public class Behaviour : Component
@@ -139,7 +138,6 @@ namespace UnityEngine
                 }
             }
         }
-
     }
 
     public class MonoBehaviour : Behaviour
@@ -177,6 +175,5 @@ namespace UnityEngine
             }
             _coroutines.Clear();
         }
-
     }
 }

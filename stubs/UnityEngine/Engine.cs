@@ -77,7 +77,6 @@ namespace UnityEngine
             get { return _timeScale; }
             set { _timeScale = value < 0f ? 0f : value; }
         }
-
     }
 
     // ---- Input ----
@@ -419,7 +418,6 @@ namespace UnityEngine
             get { return _fullScreen; }
             set { _fullScreen = value; }
         }
-
     }
 
     public enum CursorLockMode
@@ -496,7 +494,6 @@ namespace UnityEngine
         {
             Host.RequestLevel(index);
         }
-
     }
 
     // ---- Debug ----
@@ -557,7 +554,6 @@ namespace UnityEngine
                 return format;
             }
         }
-
     }
 
     // ---- Layers ----
@@ -727,7 +723,6 @@ namespace UnityEngine
             }
             return result;
         }
-
     }
 
     /// <summary>A data asset made by script; CreateInstance sends it Awake and OnEnable.</summary>

@@ -378,6 +378,5 @@ namespace UnityEngine
         {
             return FindGameObjectWithTag(tag);
         }
-
     }
 }

@@ -1233,7 +1233,6 @@ namespace UnityEngine
         {
             return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
-
     }
 
     public struct Color

@@ -123,7 +123,6 @@ namespace UnityEngine
             get { return transform.rotation; }
             set { transform.rotation = value; }
         }
-
     }
 
     public struct RaycastHit
