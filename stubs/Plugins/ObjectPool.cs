@@ -1,6 +1,6 @@
 // Stand-in for the ObjectPool extension-method script: CreatePool on a prefab, Spawn of a
-// pooled copy, Recycle back into the pool. Pools live in static dictionaries keyed by object
-// identity; destroyed copies (a destroyed Unity object == null) are dropped as they are met.
+// pooled copy, Recycle back into the pool. Pools live in static dictionaries; destroyed copies
+// (a destroyed Unity object == null) are skipped as they are met.
 
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,29 +8,18 @@ using UnityEngine;
 public static class ObjectPool
 {
     // Prefab -> its recycled (inactive) copies, ready to be spawned again.
-    private static readonly Dictionary<GameObject, List<GameObject>> _pooled =
-        new Dictionary<GameObject, List<GameObject>>(ReferenceEqualityComparer.Instance);
+    private static readonly Dictionary<GameObject, List<GameObject>> _pooled = new Dictionary<GameObject, List<GameObject>>();
 
-    // Copy made by a pool -> the prefab it was made from (whether spawned or recycled).
-    private static readonly Dictionary<GameObject, GameObject> _spawned =
-        new Dictionary<GameObject, GameObject>(ReferenceEqualityComparer.Instance);
-
-    // Copies are counted against this before the dictionaries are swept for destroyed entries.
-    private static int _pruneAt = 64;
+    // Copy made by a pool -> the prefab it was made from.
+    private static readonly Dictionary<GameObject, GameObject> _spawned = new Dictionary<GameObject, GameObject>();
 
     /// <summary>Makes a pool for this prefab (nothing happens when it already has one).</summary>
     public static void CreatePool(this Transform prefab)
     {
-        if (prefab == null)
+        if (!_pooled.ContainsKey(prefab.gameObject))
         {
-            return;
+            _pooled.Add(prefab.gameObject, new List<GameObject>());
         }
-        GameObject prefabObject = prefab.gameObject;
-        if (!_pooled.ContainsKey(prefabObject))
-        {
-            _pooled.Add(prefabObject, new List<GameObject>());
-        }
-        Prune();
     }
 
     /// <summary>
@@ -41,39 +30,28 @@ public static class ObjectPool
     public static GameObject Spawn(this GameObject prefab, Transform parent, Vector3 localPosition, Quaternion localRotation)
     {
         List<GameObject> recycled;
-        if (!_pooled.TryGetValue(prefab, out recycled))
-        {
-            GameObject loose = Copy(prefab, parent, localPosition, localRotation);
-            Place(loose, parent, localPosition, localRotation);
-            loose.SetActive(true);
-            return loose;
-        }
-
+        _pooled.TryGetValue(prefab, out recycled);
         GameObject obj = null;
-        while (recycled.Count > 0)
+        while (obj == null && recycled != null && recycled.Count > 0)
         {
-            GameObject candidate = recycled[recycled.Count - 1];
+            obj = recycled[recycled.Count - 1];
             recycled.RemoveAt(recycled.Count - 1);
-            if (candidate == null)
-            {
-                _spawned.Remove(candidate);
-                continue;
-            }
-            obj = candidate;
-            break;
         }
 
         if (obj == null)
         {
-            obj = Copy(prefab, parent, localPosition, localRotation);
-            _spawned[obj] = prefab;
-            if (_spawned.Count >= _pruneAt)
+            // Instantiated already at its world pose, so its Awake and OnEnable see where it stands.
+            obj = (GameObject)Object.Instantiate(prefab, parent.TransformPoint(localPosition), parent.rotation * localRotation);
+            if (recycled != null)
             {
-                Prune();
+                _spawned[obj] = prefab;
             }
         }
 
-        Place(obj, parent, localPosition, localRotation);
+        Transform t = obj.transform;
+        t.SetParent(parent, false);
+        t.localPosition = localPosition;
+        t.localRotation = localRotation;
         obj.SetActive(true);
         return obj;
     }
@@ -88,90 +66,13 @@ public static class ObjectPool
         {
             return;
         }
-
         GameObject prefab;
-        List<GameObject> recycled;
-        if (_spawned.TryGetValue(obj, out prefab) && _pooled.TryGetValue(prefab, out recycled))
+        if (_spawned.TryGetValue(obj, out prefab))
         {
             obj.SetActive(false);
-            if (!ContainsReference(recycled, obj))
-            {
-                recycled.Add(obj);
-            }
+            _pooled[prefab].Add(obj);
             return;
         }
-
-        _spawned.Remove(obj);
         Object.Destroy(obj);
-    }
-
-    // Instantiates the prefab already at the world pose it is about to get, so its Awake and
-    // OnEnable see where it stands.
-    private static GameObject Copy(GameObject prefab, Transform parent, Vector3 localPosition, Quaternion localRotation)
-    {
-        Vector3 position = localPosition;
-        Quaternion rotation = localRotation;
-        if (parent != null)
-        {
-            position = parent.TransformPoint(localPosition);
-            rotation = parent.rotation * localRotation;
-        }
-        return (GameObject)Object.Instantiate(prefab, position, rotation);
-    }
-
-    private static void Place(GameObject obj, Transform parent, Vector3 localPosition, Quaternion localRotation)
-    {
-        Transform t = obj.transform;
-        t.SetParent(parent, false);
-        t.localPosition = localPosition;
-        t.localRotation = localRotation;
-    }
-
-    private static bool ContainsReference(List<GameObject> list, GameObject obj)
-    {
-        for (int i = 0; i < list.Count; ++i)
-        {
-            if (ReferenceEquals(list[i], obj))
-            {
-                return true;
-            }
-        }
-        return false;
-    }
-
-    // Drops destroyed copies, and the pools of destroyed prefabs, from the dictionaries.
-    private static void Prune()
-    {
-        var deadCopies = new List<GameObject>();
-        foreach (var pair in _spawned)
-        {
-            if (pair.Key == null || pair.Value == null)
-            {
-                deadCopies.Add(pair.Key);
-            }
-        }
-        foreach (var copy in deadCopies)
-        {
-            _spawned.Remove(copy);
-        }
-
-        var deadPrefabs = new List<GameObject>();
-        foreach (var pair in _pooled)
-        {
-            if (pair.Key == null)
-            {
-                deadPrefabs.Add(pair.Key);
-            }
-            else
-            {
-                pair.Value.RemoveAll(copy => copy == null);
-            }
-        }
-        foreach (var prefab in deadPrefabs)
-        {
-            _pooled.Remove(prefab);
-        }
-
-        _pruneAt = System.Math.Max(64, _spawned.Count * 2);
     }
 }

@@ -19,7 +19,7 @@ namespace UnityEngine
 
         public Transform transform
         {
-            get { return (object)_gameObject != null ? _gameObject._transform : null; }
+            get { return _gameObject._transform; }
         }
 
         public string tag
@@ -28,21 +28,10 @@ namespace UnityEngine
             set { _gameObject.tag = value; }
         }
 
-        internal override string GetObjectName()
+        public override string name
         {
-            return (object)_gameObject != null ? _gameObject.name : base.GetObjectName();
-        }
-
-        internal override void SetObjectName(string value)
-        {
-            if ((object)_gameObject != null)
-            {
-                _gameObject.name = value;
-            }
-            else
-            {
-                base.SetObjectName(value);
-            }
+            get { return _gameObject.name; }
+            set { _gameObject.name = value; }
         }
 
         public bool CompareTag(string tag)
@@ -55,70 +44,24 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
-        public Component GetComponent(string type)
-        {
-            return _gameObject.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return _gameObject.GetComponents<T>();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return _gameObject.GetComponents(type);
-        }
-
         public T GetComponentInChildren<T>()
         {
-            return _gameObject.GetComponentInChildren<T>(false);
+            return _gameObject.GetComponentInChildren<T>();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return _gameObject.GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return _gameObject.GetComponentInChildren(type, includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return _gameObject.GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return _gameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return _gameObject.GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return _gameObject.GetComponentsInChildren(type, includeInactive);
         }
     }
 
     public class Behaviour : Component
     {
-        // Serialized (copied by Instantiate), as Unity keeps a component's enabled state.
         private bool _enabled = true;
 
         /// <summary>A disabled behaviour gets no Start, Update or LateUpdate.</summary>
@@ -151,15 +94,9 @@ namespace UnityEngine
         /// <summary>Runs the routine to its first yield now; it then resumes in the frame's coroutine step.</summary>
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            if (routine == null)
-            {
-                Debug.LogError("StartCoroutine: routine is null");
-                return null;
-            }
             if (_destroyed || !Host.IsLive(_gameObject))
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-                return null;
+                return null; // Unity refuses it too: the object is inactive
             }
             var coroutine = new Coroutine(this, routine);
             _coroutines.Add(coroutine);

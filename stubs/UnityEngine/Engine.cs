@@ -6,41 +6,24 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
-    public class UnityException : Exception
-    {
-        public UnityException()
-        {
-        }
-
-        public UnityException(string message)
-            : base(message)
-        {
-        }
-    }
-
     // ---- Time ----
 
     public static class Time
     {
         internal static double _time;
-        internal static double _unscaledTime;
         internal static double _timeSinceLevelLoad;
         internal static float _deltaTime;
-        internal static float _unscaledDeltaTime;
         internal static float _timeScale = 1f;
         internal static int _frameCount;
 
         internal static void Reset()
         {
             _time = 0;
-            _unscaledTime = 0;
             _timeSinceLevelLoad = 0;
             _deltaTime = 0f;
-            _unscaledDeltaTime = 0f;
             _timeScale = 1f;
             _frameCount = 0;
         }
@@ -48,9 +31,7 @@ namespace UnityEngine
         internal static void BeginFrame(float dt)
         {
             _frameCount++;
-            _unscaledDeltaTime = dt;
             _deltaTime = dt * _timeScale;
-            _unscaledTime += dt;
             _time += _deltaTime;
             _timeSinceLevelLoad += _deltaTime;
         }
@@ -75,7 +56,7 @@ namespace UnityEngine
         public static float timeScale
         {
             get { return _timeScale; }
-            set { _timeScale = value < 0f ? 0f : value; }
+            set { _timeScale = value; }
         }
     }
 
@@ -117,47 +98,23 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _pressedLastFrame = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _pendingPress = new HashSet<KeyCode>();
-        private static readonly Dictionary<KeyCode, bool> _pendingHold = new Dictionary<KeyCode, bool>();
+        internal static readonly HashSet<KeyCode> _pendingPress = new HashSet<KeyCode>();
+        internal static readonly Dictionary<KeyCode, bool> _pendingHold = new Dictionary<KeyCode, bool>();
         private static readonly HashSet<string> _buttonsDown = new HashSet<string>();
-        private static readonly HashSet<string> _pendingButtons = new HashSet<string>();
-        private static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
+        internal static readonly HashSet<string> _pendingButtons = new HashSet<string>();
+        internal static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
         private static Vector3 _mousePosition;
 
         internal static void Reset()
         {
             _held.Clear();
             _down.Clear();
-            _up.Clear();
-            _pressedLastFrame.Clear();
             _pendingPress.Clear();
             _pendingHold.Clear();
             _buttonsDown.Clear();
             _pendingButtons.Clear();
             _axes.Clear();
             _mousePosition = Vector3.zero;
-        }
-
-        internal static void Press(KeyCode key)
-        {
-            _pendingPress.Add(key);
-        }
-
-        internal static void Hold(KeyCode key, bool held)
-        {
-            _pendingHold[key] = held;
-        }
-
-        internal static void PressButton(string name)
-        {
-            _pendingButtons.Add(name);
-        }
-
-        internal static void SetAxis(string name, float value)
-        {
-            _axes[name] = value;
         }
 
         internal static void SetMousePosition(Vector3 position)
@@ -168,42 +125,27 @@ namespace UnityEngine
         /// <summary>Start of a frame: what was pressed or held since the last frame takes effect.</summary>
         internal static void BeginFrame()
         {
-            _down.Clear();
-            _up.Clear();
-            foreach (KeyCode key in _pressedLastFrame)
-            {
-                if (!_held.Contains(key))
-                {
-                    _up.Add(key);
-                }
-            }
-            _pressedLastFrame.Clear();
             foreach (KeyCode key in _pendingPress)
             {
                 if (!_held.Contains(key))
                 {
                     _down.Add(key);
-                    _pressedLastFrame.Add(key);
                 }
             }
             _pendingPress.Clear();
             foreach (var hold in _pendingHold)
             {
-                if (hold.Value && _held.Add(hold.Key))
+                if (!hold.Value)
+                {
+                    _held.Remove(hold.Key);
+                }
+                else if (_held.Add(hold.Key))
                 {
                     _down.Add(hold.Key);
                 }
-                else if (!hold.Value && _held.Remove(hold.Key))
-                {
-                    _up.Add(hold.Key);
-                }
             }
             _pendingHold.Clear();
-            _buttonsDown.Clear();
-            foreach (string button in _pendingButtons)
-            {
-                _buttonsDown.Add(button);
-            }
+            _buttonsDown.UnionWith(_pendingButtons);
             _pendingButtons.Clear();
         }
 
@@ -211,7 +153,6 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             _down.Clear();
-            _up.Clear();
             _buttonsDown.Clear();
         }
 
@@ -268,25 +209,21 @@ namespace UnityEngine
 
     public enum ScreenOrientation
     {
-        Unknown = 0,
         Portrait = 1,
-        PortraitUpsideDown = 2,
         LandscapeLeft = 3,
         LandscapeRight = 4,
-        AutoRotation = 5,
     }
 
     public static class Screen
     {
         internal static int _width = 1280;
         internal static int _height = 720;
-        internal static bool _fullScreen;
 
         internal static void Reset()
         {
             _width = 1280;
             _height = 720;
-            _fullScreen = false;
+            fullScreen = false;
         }
 
         public static int width
@@ -305,42 +242,26 @@ namespace UnityEngine
             get { return _width >= _height ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait; }
         }
 
-        public static bool fullScreen
-        {
-            get { return _fullScreen; }
-            set { _fullScreen = value; }
-        }
+        public static bool fullScreen { get; set; }
     }
 
     public enum CursorLockMode
     {
         None = 0,
         Locked = 1,
-        Confined = 2,
     }
 
     public static class Cursor
     {
-        private static bool _visible = true;
-        private static CursorLockMode _lockState = CursorLockMode.None;
-
         internal static void Reset()
         {
-            _visible = true;
-            _lockState = CursorLockMode.None;
+            visible = true;
+            lockState = CursorLockMode.None;
         }
 
-        public static bool visible
-        {
-            get { return _visible; }
-            set { _visible = value; }
-        }
+        public static bool visible { get; set; } = true;
 
-        public static CursorLockMode lockState
-        {
-            get { return _lockState; }
-            set { _lockState = value; }
-        }
+        public static CursorLockMode lockState { get; set; }
     }
 
     // ---- Application ----
@@ -349,13 +270,6 @@ namespace UnityEngine
     public static class Application
     {
         internal static string _loadedLevelName = "";
-        internal static int _loadedLevel = -1;
-
-        internal static void Reset()
-        {
-            _loadedLevelName = "";
-            _loadedLevel = -1;
-        }
 
         public static bool isPlaying
         {
@@ -370,11 +284,6 @@ namespace UnityEngine
         public static void LoadLevel(string name)
         {
             Host.RequestLevel(name);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            Host.RequestLevel(index);
         }
 
         public static void LoadLevelAsync(string name)
@@ -410,17 +319,7 @@ namespace UnityEngine
             Write(null, message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(null, message);
-        }
-
         public static void LogWarning(object message)
-        {
-            Write("Warning", message);
-        }
-
-        public static void LogWarning(object message, Object context)
         {
             Write("Warning", message);
         }
@@ -428,23 +327,6 @@ namespace UnityEngine
         public static void LogError(object message)
         {
             Write("Error", message);
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            Write("Error", message);
-        }
-
-        private static string SafeFormat(string format, object[] args)
-        {
-            try
-            {
-                return string.Format(format, args);
-            }
-            catch (Exception)
-            {
-                return format;
-            }
         }
     }
 
@@ -454,13 +336,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         private int m_Mask;
-        private static string[] _names;
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
+        private static readonly string[] _names = LoadNames();
 
         public static implicit operator int(LayerMask mask)
         {
@@ -477,48 +353,20 @@ namespace UnityEngine
         /// <summary>The layer's index, -1 for a name the project does not have.</summary>
         public static int NameToLayer(string layerName)
         {
-            if (string.IsNullOrEmpty(layerName))
-            {
-                return -1;
-            }
-            string[] names = Names();
-            for (int i = 0; i < names.Length; i++)
-            {
-                if (names[i] == layerName)
-                {
-                    return i;
-                }
-            }
-            return -1;
+            return Array.IndexOf(_names, layerName);
         }
 
-        private static string[] Names()
-        {
-            if (_names == null)
-            {
-                _names = LoadNames();
-            }
-            return _names;
-        }
-
-        /// <summary>Reads the "layers:" list of the first ProjectSettings/TagManager.asset above the program's folder or the current one.</summary>
+        /// <summary>Reads the "layers:" list of the first ProjectSettings/TagManager.asset above the program's folder.</summary>
         private static string[] LoadNames()
         {
-            var names = new string[32];
-            string file = FindTagManager();
-            if (file == null)
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "ProjectSettings", "TagManager.asset")))
             {
-                Debug.LogWarning("LayerMask: ProjectSettings/TagManager.asset not found; only built-in layers are known.");
-                names[0] = "Default";
-                names[1] = "TransparentFX";
-                names[2] = "Ignore Raycast";
-                names[4] = "Water";
-                names[5] = "UI";
-                return names;
+                dir = dir.Parent;
             }
-            string[] lines = File.ReadAllLines(file);
+            var names = new string[32];
             int index = -1;
-            foreach (string raw in lines)
+            foreach (string raw in File.ReadAllLines(Path.Combine(dir.FullName, "ProjectSettings", "TagManager.asset")))
             {
                 string line = raw.Trim();
                 if (index < 0)
@@ -538,22 +386,6 @@ namespace UnityEngine
             }
             return names;
         }
-
-        private static string FindTagManager()
-        {
-            foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
-            {
-                for (DirectoryInfo dir = string.IsNullOrEmpty(start) ? null : new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                {
-                    string candidate = Path.Combine(dir.FullName, "ProjectSettings", "TagManager.asset");
-                    if (File.Exists(candidate))
-                    {
-                        return candidate;
-                    }
-                }
-            }
-            return null;
-        }
     }
 
     // ---- Assets ----
@@ -561,63 +393,25 @@ namespace UnityEngine
     /// <summary>Assets added with Host.AddResource, found by their path.</summary>
     public static class Resources
     {
-        private static readonly List<KeyValuePair<string, Object>> _assets = new List<KeyValuePair<string, Object>>();
+        internal static readonly List<KeyValuePair<string, Object>> _assets = new List<KeyValuePair<string, Object>>();
 
-        internal static void Reset()
+        /// <summary>The assets of type T added at path or under that folder, in the order added.</summary>
+        public static T[] LoadAll<T>(string path) where T : Object
         {
-            _assets.Clear();
-        }
-
-        internal static void Add(string path, Object asset)
-        {
-            _assets.Add(new KeyValuePair<string, Object>(Normalize(path), asset));
-        }
-
-        private static string Normalize(string path)
-        {
-            return (path ?? "").Replace('\\', '/').Trim('/');
-        }
-
-        private static bool IsUnder(string assetPath, string folder)
-        {
-            return folder.Length == 0
-                || string.Equals(assetPath, folder, StringComparison.OrdinalIgnoreCase)
-                || assetPath.StartsWith(folder + "/", StringComparison.OrdinalIgnoreCase);
-        }
-
-        /// <summary>The assets of systemTypeInstance added at path or under that folder, in the order added.</summary>
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            string folder = Normalize(path);
-            var result = new List<Object>();
+            var result = new List<T>();
             foreach (var entry in _assets)
             {
-                if (IsUnder(entry.Key, folder) && entry.Value && systemTypeInstance.IsInstanceOfType(entry.Value))
+                bool under = string.Equals(entry.Key, path, StringComparison.OrdinalIgnoreCase)
+                    || entry.Key.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase);
+                if (under && entry.Value is T && entry.Value)
                 {
-                    result.Add(entry.Value);
+                    result.Add((T)entry.Value);
                 }
             }
             return result.ToArray();
         }
-
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            Object[] all = LoadAll(path, typeof(T));
-            var result = new T[all.Length];
-            for (int i = 0; i < all.Length; i++)
-            {
-                result[i] = (T)all[i];
-            }
-            return result;
-        }
     }
 
-    /// <summary>A data asset made by script; CreateInstance sends it Awake and OnEnable.</summary>
     public class ScriptableObject : Object
     {
     }
@@ -625,36 +419,23 @@ namespace UnityEngine
     /// <summary>A text file asset.</summary>
     public class TextAsset : Object
     {
-        private string _text = "";
-
-        public TextAsset()
-        {
-        }
+        private readonly string _text;
 
         public TextAsset(string text)
         {
-            _text = text ?? "";
+            _text = text;
         }
 
         public string text
         {
             get { return _text; }
         }
-
-        public override string ToString()
-        {
-            return _text;
-        }
     }
 
     // ---- Coroutines ----
 
-    public class YieldInstruction
-    {
-    }
-
     /// <summary>Suspends a coroutine for this many seconds of scaled game time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float _seconds;
 
@@ -665,7 +446,7 @@ namespace UnityEngine
     }
 
     /// <summary>A running coroutine (from MonoBehaviour.StartCoroutine); yield it to wait for it to finish.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour _owner;
         internal readonly IEnumerator _routine;

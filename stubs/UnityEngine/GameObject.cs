@@ -10,68 +10,29 @@ namespace UnityEngine
     {
         internal readonly List<Component> _components = new List<Component>();
         internal Transform _transform;
-        internal string _name;
         internal string _tag = "Untagged";
         internal int _layer;
         internal bool _activeSelf = true;
         /// <summary>Made by Host.Prefab: an asset, with everything under it.</summary>
         internal bool _isAsset;
-        internal bool _dontDestroyOnLoad;
-
-        public GameObject()
-            : this("New Game Object")
-        {
-        }
-
-        public GameObject(string name)
-            : this(name, new Type[0])
-        {
-        }
 
         public GameObject(string name, params Type[] components)
+            : this(name, false, components)
         {
-            bool rect = false;
-            foreach (Type t in components)
-            {
-                if (t == typeof(RectTransform))
-                {
-                    rect = true;
-                }
-            }
-            Init(name, rect ? typeof(RectTransform) : typeof(Transform));
+        }
+
+        internal GameObject(string name, bool isAsset, params Type[] components)
+        {
+            this.name = name;
+            _isAsset = isAsset;
+            _transform = (Transform)Activator.CreateInstance(Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform));
+            _transform._gameObject = this;
+            _components.Add(_transform);
             Host.Register(this);
             foreach (Type t in components)
             {
-                if (t != typeof(Transform) && t != typeof(RectTransform))
-                {
-                    AddComponent(t);
-                }
+                AddComponent(t);
             }
-        }
-
-        /// <summary>A bare object (not registered, no messages), for Instantiate and Host.Prefab.</summary>
-        internal GameObject(string name, Type transformType, bool isAsset)
-        {
-            _isAsset = isAsset;
-            Init(name, transformType);
-        }
-
-        private void Init(string name, Type transformType)
-        {
-            _name = name ?? "";
-            _transform = (Transform)Cloner.CreateInstance(transformType);
-            _transform._gameObject = this;
-            _components.Add(_transform);
-        }
-
-        internal override string GetObjectName()
-        {
-            return _name;
-        }
-
-        internal override void SetObjectName(string value)
-        {
-            _name = value ?? "";
         }
 
         public Transform transform
@@ -87,7 +48,7 @@ namespace UnityEngine
         public string tag
         {
             get { return _tag; }
-            set { _tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
+            set { _tag = value; }
         }
 
         public int layer
@@ -131,8 +92,6 @@ namespace UnityEngine
             return _tag == tag;
         }
 
-        // ---- AddComponent ----
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -140,36 +99,19 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
-            {
-                Debug.LogError("AddComponent: " + componentType + " is not a component type that can be added.");
-                return null;
-            }
-            if (componentType == typeof(Transform))
+            if (typeof(Transform).IsAssignableFrom(componentType))
             {
                 return _transform;
             }
-            if (componentType == typeof(RectTransform))
-            {
-                if (!(_transform is RectTransform))
-                {
-                    ReplaceTransform(new RectTransform());
-                }
-                return _transform;
-            }
-
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                if (GetComponent(req.m_Type0) == null)
                 {
-                    if (needed != null && needed != componentType && GetComponent(needed) == null && !needed.IsAbstract)
-                    {
-                        AddComponent(needed);
-                    }
+                    AddComponent(req.m_Type0);
                 }
             }
 
-            var component = (Component)Cloner.CreateInstance(componentType);
+            var component = (Component)Activator.CreateInstance(componentType, true);
             component._gameObject = this;
             _components.Add(component);
             if (component is MonoBehaviour)
@@ -180,42 +122,9 @@ namespace UnityEngine
             return component;
         }
 
-        private void ReplaceTransform(Transform replacement)
-        {
-            Transform old = _transform;
-            replacement._gameObject = this;
-            replacement._localPosition = old._localPosition;
-            replacement._localRotation = old._localRotation;
-            replacement._localScale = old._localScale;
-            replacement._parent = old._parent;
-            if ((object)old._parent != null)
-            {
-                int index = old._parent._children.IndexOf(old);
-                old._parent._children[index] = replacement;
-            }
-            foreach (Transform child in old._children)
-            {
-                child._parent = replacement;
-                replacement._children.Add(child);
-            }
-            old._children.Clear();
-            old._destroyed = true;
-            _components[0] = replacement;
-            _transform = replacement;
-        }
-
-        // ---- GetComponent ----
-
         public T GetComponent<T>()
         {
-            foreach (Component c in _components)
-            {
-                if (c is T && !c._destroyed)
-                {
-                    return (T)(object)c;
-                }
-            }
-            return default(T);
+            return (T)(object)GetComponent(typeof(T));
         }
 
         public Component GetComponent(Type type)
@@ -223,18 +132,6 @@ namespace UnityEngine
             foreach (Component c in _components)
             {
                 if (type.IsInstanceOfType(c) && !c._destroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in _components)
-            {
-                if (c.GetType().Name == type && !c._destroyed)
                 {
                     return c;
                 }
@@ -255,105 +152,47 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            var result = new List<Component>();
-            foreach (Component c in _components)
-            {
-                if (type.IsInstanceOfType(c) && !c._destroyed)
-                {
-                    result.Add(c);
-                }
-            }
-            return result.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>(false);
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            Component[] all = GetComponentsInChildren(type, includeInactive);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var result = new List<T>();
-            foreach (Component c in ComponentsInChildren(typeof(T), includeInactive))
+            if (includeInactive || activeInHierarchy)
             {
-                result.Add((T)(object)c);
+                CollectInChildren(this, includeInactive, result);
             }
             return result.ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false);
-        }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            return ComponentsInChildren(type, includeInactive).ToArray();
-        }
-
-        private List<Component> ComponentsInChildren(Type type, bool includeInactive)
-        {
-            var result = new List<Component>();
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return result;
-            }
-            CollectInChildren(this, type, includeInactive, result);
-            return result;
-        }
-
-        private static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> result)
+        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)
         {
             foreach (Component c in go._components)
             {
-                if (type.IsInstanceOfType(c) && !c._destroyed)
+                if (c is T && !c._destroyed)
                 {
-                    result.Add(c);
+                    result.Add((T)(object)c);
                 }
             }
             foreach (Transform child in go._transform._children)
             {
                 GameObject cg = child._gameObject;
-                if (cg._destroyed || (!includeInactive && !cg._activeSelf))
+                if (!cg._destroyed && (includeInactive || cg._activeSelf))
                 {
-                    continue;
+                    CollectInChildren(cg, includeInactive, result);
                 }
-                CollectInChildren(cg, type, includeInactive, result);
             }
         }
-
-        // ---- Finding scene objects ----
 
         /// <summary>The first active scene object with this name.</summary>
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Host.LiveObjects())
             {
-                if (go._name == name)
+                if (go.name == name)
                 {
                     return go;
                 }

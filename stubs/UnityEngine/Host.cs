@@ -17,24 +17,14 @@ namespace UnityEngine
             public Action Build;
         }
 
-        private struct DelayedDestroy
-        {
-            public Object Target;
-            public double Time;
-        }
-
         /// <summary>Every GameObject made (scene objects and prefabs), in creation order.</summary>
         private static readonly List<GameObject> _objects = new List<GameObject>();
-        private static bool _needsCompact;
         private static readonly List<Object> _pendingDestroy = new List<Object>();
-        private static readonly List<DelayedDestroy> _delayedDestroy = new List<DelayedDestroy>();
         private static readonly List<Level> _levels = new List<Level>();
         private static bool _levelRequested;
         private static string _requestedLevel;
         /// <summary>While a level is being built, Awake and OnEnable wait until it is all made (as in a scene load).</summary>
-        private static int _deferDepth;
-
-        private static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> _methodCache = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();
+        private static bool _building;
 
         /// <summary>Exceptions thrown by script messages and coroutines (logged and caught, as Unity does).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -51,34 +41,21 @@ namespace UnityEngine
                 foreach (Component c in go._components)
                 {
                     c._destroyed = true;
-                    var mb = c as MonoBehaviour;
-                    if ((object)mb != null)
-                    {
-                        foreach (Coroutine co in mb._coroutines)
-                        {
-                            co._done = true;
-                        }
-                        mb._coroutines.Clear();
-                        mb._live = false;
-                    }
                 }
             }
             _objects.Clear();
-            _needsCompact = false;
             _pendingDestroy.Clear();
-            _delayedDestroy.Clear();
             _levels.Clear();
             _levelRequested = false;
-            _requestedLevel = null;
-            _deferDepth = 0;
+            _building = false;
             Exceptions.Clear();
 
             Time.Reset();
             Input.Reset();
             Screen.Reset();
             Cursor.Reset();
-            Application.Reset();
-            Resources.Reset();
+            Application._loadedLevelName = "";
+            Resources._assets.Clear();
             Random.InitState(seed);
             Physics.ResetAll();
             RenderSettings.ResetDefaults();
@@ -89,23 +66,13 @@ namespace UnityEngine
         /// scene, gets no messages and is not found. Objects parented under it are part of it.</summary>
         public static GameObject Prefab(string name, params Type[] components)
         {
-            bool rect = Array.IndexOf(components, typeof(RectTransform)) >= 0;
-            var go = new GameObject(name, rect ? typeof(RectTransform) : typeof(Transform), true);
-            Register(go);
-            foreach (Type t in components)
-            {
-                if (t != typeof(Transform) && t != typeof(RectTransform))
-                {
-                    go.AddComponent(t);
-                }
-            }
-            return go;
+            return new GameObject(name, true, components);
         }
 
-        /// <summary>Makes asset loadable with Resources.Load/LoadAll (path like "Folder/Name").</summary>
+        /// <summary>Makes asset loadable with Resources.LoadAll (path like "Folder/Name").</summary>
         public static void AddResource(string path, Object asset)
         {
-            Resources.Add(path, asset);
+            Resources._assets.Add(new KeyValuePair<string, Object>(path, asset));
         }
 
         /// <summary>Adds a level to the build list (its index is its order); build makes its objects.</summary>
@@ -117,7 +84,28 @@ namespace UnityEngine
         /// <summary>Loads a level now (as a requested load does at the end of a frame).</summary>
         public static void LoadLevel(string name)
         {
-            LoadLevelNow(name);
+            foreach (GameObject go in Snapshot())
+            {
+                if ((object)go._transform._parent == null && IsInScene(go))
+                {
+                    DestroyGameObject(go);
+                }
+            }
+            _pendingDestroy.Clear();
+
+            Application._loadedLevelName = name ?? "";
+            Time._timeSinceLevelLoad = 0;
+            int index = _levels.FindIndex(l => l.Name == name);
+            if (index >= 0 && _levels[index].Build != null)
+            {
+                _building = true;
+                _levels[index].Build();
+                _building = false;
+                foreach (MonoBehaviour mb in Behaviours())
+                {
+                    SyncComponent(mb);
+                }
+            }
         }
 
         /// <summary>Runs one frame of deltaTime (unscaled) seconds.</summary>
@@ -133,13 +121,27 @@ namespace UnityEngine
             ParticleSystem.AdvanceAll(dt);
             Physics.Simulate(dt);
             Broadcast("Update");
-            RunCoroutines();
+            foreach (MonoBehaviour mb in Behaviours())
+            {
+                foreach (Coroutine co in mb._coroutines.ToArray())
+                {
+                    AdvanceCoroutine(co, false);
+                }
+            }
             Broadcast("LateUpdate");
-            RunDestroys();
+            while (_pendingDestroy.Count > 0)
+            {
+                Object[] batch = _pendingDestroy.ToArray();
+                _pendingDestroy.Clear();
+                foreach (Object obj in batch)
+                {
+                    DestroyNow(obj);
+                }
+            }
             if (_levelRequested)
             {
                 _levelRequested = false;
-                LoadLevelNow(_requestedLevel);
+                LoadLevel(_requestedLevel);
             }
             Input.EndFrame();
         }
@@ -157,25 +159,25 @@ namespace UnityEngine
         /// <summary>GetKeyDown and GetKey are true for key on the next frame.</summary>
         public static void Press(KeyCode key)
         {
-            Input.Press(key);
+            Input._pendingPress.Add(key);
         }
 
         /// <summary>Holds key down from the next frame (GetKeyDown on that frame) until released.</summary>
         public static void Hold(KeyCode key, bool held)
         {
-            Input.Hold(key, held);
+            Input._pendingHold[key] = held;
         }
 
         /// <summary>GetButtonDown(name) is true on the next frame.</summary>
         public static void PressButton(string name)
         {
-            Input.PressButton(name);
+            Input._pendingButtons.Add(name);
         }
 
         /// <summary>GetAxis(name) gives value from now on.</summary>
         public static void SetAxis(string name, float value)
         {
-            Input.SetAxis(name, value);
+            Input._axes[name] = value;
         }
 
         public static void SetScreen(int width, int height)
@@ -191,24 +193,15 @@ namespace UnityEngine
             _objects.Add(go);
         }
 
-        private static void Compact()
-        {
-            if (_needsCompact)
-            {
-                _objects.RemoveAll(g => g._destroyed);
-                _needsCompact = false;
-            }
-        }
-
         private static GameObject[] Snapshot()
         {
-            Compact();
+            _objects.RemoveAll(g => g._destroyed);
             return _objects.ToArray();
         }
 
         internal static bool IsInScene(GameObject go)
         {
-            if ((object)go == null || go._destroyed)
+            if (go._destroyed)
             {
                 return false;
             }
@@ -230,35 +223,22 @@ namespace UnityEngine
 
         internal static List<GameObject> LiveObjects()
         {
-            var result = new List<GameObject>();
-            foreach (GameObject go in Snapshot())
-            {
-                if (IsLive(go))
-                {
-                    result.Add(go);
-                }
-            }
-            return result;
+            return new List<GameObject>(Snapshot()).FindAll(IsLive);
         }
 
         internal static List<Object> FindLive(Type type)
         {
             var result = new List<Object>();
-            bool wantsObjects = typeof(GameObject).IsAssignableFrom(type);
-            foreach (GameObject go in Snapshot())
+            foreach (GameObject go in LiveObjects())
             {
-                if (!IsLive(go))
-                {
-                    continue;
-                }
-                if (wantsObjects)
+                if (type == typeof(GameObject))
                 {
                     result.Add(go);
                     continue;
                 }
                 foreach (Component c in go._components)
                 {
-                    if (!c._destroyed && type.IsInstanceOfType(c))
+                    if (type.IsInstanceOfType(c))
                     {
                         result.Add(c);
                     }
@@ -267,17 +247,34 @@ namespace UnityEngine
             return result;
         }
 
-        /// <summary>go and its descendants, parents first.</summary>
-        internal static void CollectTree(GameObject go, List<GameObject> result, bool includeDestroyed = false)
+        /// <summary>The behaviours of the scene's active objects, in creation order; each object is
+        /// checked when it is reached, so the phases see what earlier calls changed.</summary>
+        private static IEnumerable<MonoBehaviour> Behaviours()
         {
-            if (go._destroyed && !includeDestroyed)
+            foreach (GameObject go in Snapshot())
             {
-                return;
+                if (!IsLive(go))
+                {
+                    continue;
+                }
+                foreach (Component c in go._components.ToArray())
+                {
+                    var mb = c as MonoBehaviour;
+                    if ((object)mb != null && !mb._destroyed)
+                    {
+                        yield return mb;
+                    }
+                }
             }
+        }
+
+        /// <summary>go and its descendants, parents first.</summary>
+        private static void CollectTree(GameObject go, List<GameObject> result)
+        {
             result.Add(go);
-            foreach (Transform child in go._transform._children.ToArray())
+            foreach (Transform child in go._transform._children)
             {
-                CollectTree(child._gameObject, result, includeDestroyed);
+                CollectTree(child._gameObject, result);
             }
         }
 
@@ -311,12 +308,12 @@ namespace UnityEngine
             bool objectLive = IsLive(mb._gameObject);
             if (objectLive && !mb._awoken)
             {
-                if (_deferDepth > 0)
+                if (_building)
                 {
                     return;
                 }
                 mb._awoken = true;
-                Call(mb, "Awake", null, false);
+                Call(mb, "Awake");
                 if (mb._destroyed)
                 {
                     return;
@@ -326,19 +323,19 @@ namespace UnityEngine
             bool shouldBeLive = objectLive && mb._awoken && mb.enabled;
             if (shouldBeLive && !mb._live)
             {
-                if (_deferDepth > 0)
+                if (_building)
                 {
                     return;
                 }
                 mb._live = true;
-                Call(mb, "OnEnable", null, false);
+                Call(mb, "OnEnable");
             }
             else if (!shouldBeLive && mb._live)
             {
                 mb._live = false;
-                Call(mb, "OnDisable", null, false);
+                Call(mb, "OnDisable");
             }
-            if (!objectLive && mb._coroutines.Count > 0)
+            if (!objectLive)
             {
                 // Deactivating the object stops its coroutines (disabling the behaviour does not).
                 mb.StopAllCoroutines();
@@ -350,40 +347,23 @@ namespace UnityEngine
         /// <summary>Calls method (any access level, with arg if it takes one parameter) on every MonoBehaviour of go.</summary>
         internal static void Send(GameObject go, string method, object arg)
         {
-            Send(go, method, arg, true);
-        }
-
-        internal static void Send(GameObject go, string method, object arg, bool hasArg)
-        {
-            if ((object)go == null || go._destroyed)
-            {
-                return;
-            }
             foreach (Component c in go._components.ToArray())
             {
                 if (c is MonoBehaviour && !c._destroyed)
                 {
-                    Call(c, method, arg, hasArg);
+                    Call((MonoBehaviour)c, method, arg);
                 }
             }
         }
 
-        private static MethodInfo[] FindMessage(Type type, string method)
+        /// <summary>Calls a message on mb by reflection (the most derived declaration; the one-parameter
+        /// form when arg fits it); an IEnumerator result runs as a coroutine; exceptions are logged and
+        /// kept in Exceptions.</summary>
+        private static void Call(MonoBehaviour mb, string method, object arg = null)
         {
-            Dictionary<string, MethodInfo[]> byName;
-            if (!_methodCache.TryGetValue(type, out byName))
-            {
-                byName = new Dictionary<string, MethodInfo[]>();
-                _methodCache[type] = byName;
-            }
-            MethodInfo[] found;
-            if (byName.TryGetValue(method, out found))
-            {
-                return found;
-            }
-            // [0]: no parameters, [1]: one parameter; the most derived declaration wins.
-            found = new MethodInfo[2];
-            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+            MethodInfo none = null;
+            MethodInfo one = null;
+            for (Type t = mb.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -392,53 +372,38 @@ namespace UnityEngine
                         continue;
                     }
                     int count = m.GetParameters().Length;
-                    if (count < 2 && found[count] == null)
+                    if (count == 0 && none == null)
                     {
-                        found[count] = m;
+                        none = m;
+                    }
+                    else if (count == 1 && one == null)
+                    {
+                        one = m;
                     }
                 }
             }
-            byName[method] = found;
-            return found;
-        }
-
-        /// <summary>Calls a message on target by reflection; an IEnumerator result on a MonoBehaviour
-        /// runs as a coroutine; exceptions are logged and kept in Exceptions.</summary>
-        internal static void Call(object target, string method, object arg, bool hasArg)
-        {
-            MethodInfo[] found = FindMessage(target.GetType(), method);
-            MethodInfo chosen = null;
             object[] args = null;
-            if (hasArg && found[1] != null)
+            if (arg != null && one != null && one.GetParameters()[0].ParameterType.IsInstanceOfType(arg))
             {
-                Type p = found[1].GetParameters()[0].ParameterType;
-                if (arg == null ? !p.IsValueType : p.IsInstanceOfType(arg))
-                {
-                    chosen = found[1];
-                    args = new[] { arg };
-                }
+                none = one;
+                args = new[] { arg };
             }
-            if (chosen == null)
-            {
-                chosen = found[0];
-            }
-            if (chosen == null)
+            if (none == null)
             {
                 return;
             }
             object result;
             try
             {
-                result = chosen.Invoke(target, args);
+                result = none.Invoke(mb, args);
             }
             catch (TargetInvocationException e)
             {
-                Report(e.InnerException ?? e, target, method);
+                Report(e.InnerException, mb, method);
                 return;
             }
             var routine = result as IEnumerator;
-            var mb = target as MonoBehaviour;
-            if (routine != null && (object)mb != null && !mb._destroyed)
+            if (routine != null)
             {
                 mb.StartCoroutine(routine);
             }
@@ -454,71 +419,29 @@ namespace UnityEngine
 
         private static void RunStarts()
         {
-            for (int pass = 0; pass < 100; pass++)
+            bool any = true;
+            while (any)
             {
-                bool any = false;
-                foreach (GameObject go in Snapshot())
+                any = false;
+                foreach (MonoBehaviour mb in Behaviours())
                 {
-                    if (!IsLive(go))
+                    if (mb._live && !mb._started)
                     {
-                        continue;
+                        mb._started = true;
+                        any = true;
+                        Call(mb, "Start");
                     }
-                    foreach (Component c in go._components.ToArray())
-                    {
-                        var mb = c as MonoBehaviour;
-                        if ((object)mb != null && !mb._destroyed && mb._live && !mb._started)
-                        {
-                            mb._started = true;
-                            any = true;
-                            Call(mb, "Start", null, false);
-                        }
-                    }
-                }
-                if (!any)
-                {
-                    return;
                 }
             }
         }
 
         private static void Broadcast(string method)
         {
-            foreach (GameObject go in Snapshot())
+            foreach (MonoBehaviour mb in Behaviours())
             {
-                if (!IsLive(go))
+                if (mb._live && mb._started)
                 {
-                    continue;
-                }
-                foreach (Component c in go._components.ToArray())
-                {
-                    var mb = c as MonoBehaviour;
-                    if ((object)mb != null && !mb._destroyed && mb._live && mb._started)
-                    {
-                        Call(mb, method, null, false);
-                    }
-                }
-            }
-        }
-
-        private static void RunCoroutines()
-        {
-            foreach (GameObject go in Snapshot())
-            {
-                if (!IsLive(go))
-                {
-                    continue;
-                }
-                foreach (Component c in go._components.ToArray())
-                {
-                    var mb = c as MonoBehaviour;
-                    if ((object)mb == null || mb._destroyed || mb._coroutines.Count == 0)
-                    {
-                        continue;
-                    }
-                    foreach (Coroutine co in mb._coroutines.ToArray())
-                    {
-                        AdvanceCoroutine(co, false);
-                    }
+                    Call(mb, method);
                 }
             }
         }
@@ -543,7 +466,6 @@ namespace UnityEngine
             }
             co._waitFor = null;
             co._resumeTime = 0;
-            co._resumeFrame = 0;
             bool more;
             try
             {
@@ -574,7 +496,7 @@ namespace UnityEngine
             {
                 co._waitFor = (Coroutine)current;
             }
-            else if (current is IEnumerator && !co._owner._destroyed)
+            else if (current is IEnumerator)
             {
                 co._waitFor = co._owner.StartCoroutine((IEnumerator)current);
             }
@@ -582,41 +504,11 @@ namespace UnityEngine
 
         // ================= Destroy =================
 
-        internal static void QueueDestroy(Object obj, float delay)
+        internal static void QueueDestroy(Object obj)
         {
-            if (!obj)
-            {
-                return;
-            }
-            if (delay > 0f)
-            {
-                _delayedDestroy.Add(new DelayedDestroy { Target = obj, Time = Time._time + delay });
-            }
-            else if (!_pendingDestroy.Contains(obj))
+            if (obj)
             {
                 _pendingDestroy.Add(obj);
-            }
-        }
-
-        private static void RunDestroys()
-        {
-            for (int i = 0; i < _delayedDestroy.Count; i++)
-            {
-                if (_delayedDestroy[i].Time <= Time._time + 1e-6)
-                {
-                    _pendingDestroy.Add(_delayedDestroy[i].Target);
-                    _delayedDestroy.RemoveAt(i);
-                    i--;
-                }
-            }
-            while (_pendingDestroy.Count > 0)
-            {
-                Object[] batch = _pendingDestroy.ToArray();
-                _pendingDestroy.Clear();
-                foreach (Object obj in batch)
-                {
-                    DestroyNow(obj);
-                }
             }
         }
 
@@ -632,27 +524,17 @@ namespace UnityEngine
                 DestroyGameObject(go);
                 return;
             }
+            var mb = obj as MonoBehaviour;
+            if ((object)mb != null)
+            {
+                EndBehaviour(mb);
+            }
+            obj._destroyed = true;
             var c = obj as Component;
             if ((object)c != null)
             {
-                if (c is Transform)
-                {
-                    Debug.LogError("Destroying the Transform component of '" + c.name + "' is not allowed; destroy the GameObject instead.");
-                    return;
-                }
-                var mb = c as MonoBehaviour;
-                if ((object)mb != null)
-                {
-                    EndBehaviour(mb);
-                }
-                c._destroyed = true;
-                if ((object)c._gameObject != null)
-                {
-                    c._gameObject._components.Remove(c);
-                }
-                return;
+                c._gameObject._components.Remove(c);
             }
-            obj._destroyed = true;
         }
 
         private static void EndBehaviour(MonoBehaviour mb)
@@ -660,12 +542,12 @@ namespace UnityEngine
             if (mb._live)
             {
                 mb._live = false;
-                Call(mb, "OnDisable", null, false);
+                Call(mb, "OnDisable");
             }
             if (mb._awoken)
             {
                 mb._awoken = false;
-                Call(mb, "OnDestroy", null, false);
+                Call(mb, "OnDestroy");
             }
             mb.StopAllCoroutines();
         }
@@ -679,7 +561,7 @@ namespace UnityEngine
                 foreach (Component c in g._components.ToArray())
                 {
                     var mb = c as MonoBehaviour;
-                    if ((object)mb != null && !mb._destroyed)
+                    if ((object)mb != null)
                     {
                         EndBehaviour(mb);
                     }
@@ -694,16 +576,11 @@ namespace UnityEngine
                     c._destroyed = true;
                 }
             }
-            _needsCompact = true;
         }
 
         // ================= Levels =================
 
-        internal static int LevelCount
-        {
-            get { return _levels.Count; }
-        }
-
+        /// <summary>Asks for a level load at the end of the frame (by name, or by build index).</summary>
         internal static void RequestLevel(string name)
         {
             _levelRequested = true;
@@ -712,66 +589,7 @@ namespace UnityEngine
 
         internal static void RequestLevel(int index)
         {
-            if (index < 0 || index >= _levels.Count)
-            {
-                Debug.LogError("Application.LoadLevel: level " + index + " is not in the build list (" + _levels.Count + " levels).");
-                return;
-            }
             RequestLevel(_levels[index].Name);
-        }
-
-        /// <summary>Destroys every scene object (but those kept with DontDestroyOnLoad), then makes the level's objects.</summary>
-        private static void LoadLevelNow(string name)
-        {
-            foreach (GameObject go in Snapshot())
-            {
-                if (!go._destroyed && (object)go._transform._parent == null && !go._dontDestroyOnLoad && IsInScene(go))
-                {
-                    DestroyGameObject(go);
-                }
-            }
-            _pendingDestroy.Clear();
-            _delayedDestroy.Clear();
-
-            int index = -1;
-            for (int i = 0; i < _levels.Count; i++)
-            {
-                if (_levels[i].Name == name)
-                {
-                    index = i;
-                    break;
-                }
-            }
-            Application._loadedLevelName = name ?? "";
-            Application._loadedLevel = index;
-            Time._timeSinceLevelLoad = 0;
-
-            if (index >= 0 && _levels[index].Build != null)
-            {
-                _deferDepth++;
-                try
-                {
-                    _levels[index].Build();
-                }
-                finally
-                {
-                    _deferDepth--;
-                }
-                foreach (GameObject go in Snapshot())
-                {
-                    if (IsLive(go))
-                    {
-                        foreach (Component c in go._components.ToArray())
-                        {
-                            var mb = c as MonoBehaviour;
-                            if ((object)mb != null)
-                            {
-                                SyncComponent(mb);
-                            }
-                        }
-                    }
-                }
-            }
         }
     }
 }

@@ -11,29 +11,18 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
-        private bool _enabled = true;
-        private Material _sharedMaterial;
+        public bool enabled = true;
+
+        /// <summary>The material as assigned, shared with every renderer that uses it.</summary>
+        public Material sharedMaterial;
 
         /// <summary>The copy this renderer made for itself; not copied by Instantiate (the copy makes its own).</summary>
         [NonSerialized] private Material _ownMaterial;
 
-        public bool enabled
-        {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
-
         /// <summary>Enabled and on an active object (every camera is taken to see everything).</summary>
         public bool isVisible
         {
-            get { return _enabled && gameObject != null && gameObject.activeInHierarchy; }
-        }
-
-        /// <summary>The material as assigned, shared with every renderer that uses it.</summary>
-        public Material sharedMaterial
-        {
-            get { return _sharedMaterial; }
-            set { _sharedMaterial = value; }
+            get { return enabled && gameObject.activeInHierarchy; }
         }
 
         /// <summary>
@@ -44,28 +33,14 @@ namespace UnityEngine
         {
             get
             {
-                if ((object)_ownMaterial == null || !ReferenceEquals(_ownMaterial, _sharedMaterial))
+                if ((object)_ownMaterial == null || !ReferenceEquals(_ownMaterial, sharedMaterial))
                 {
-                    Material copy;
-                    if (_sharedMaterial != null)
-                    {
-                        copy = new Material(_sharedMaterial);
-                        copy.name = _sharedMaterial.name + " (Instance)";
-                    }
-                    else
-                    {
-                        copy = new Material();
-                        copy.name = "Default-Material (Instance)";
-                    }
+                    Material copy = sharedMaterial != null ? new Material(sharedMaterial) : new Material();
+                    copy.name += " (Instance)";
                     _ownMaterial = copy;
-                    _sharedMaterial = copy;
+                    sharedMaterial = copy;
                 }
                 return _ownMaterial;
-            }
-            set
-            {
-                _ownMaterial = value;
-                _sharedMaterial = value;
             }
         }
     }
@@ -78,51 +53,37 @@ namespace UnityEngine
     /// <summary>Shader properties by name; `color` is "_Color".</summary>
     public class Material : Object
     {
-        private const string ColorProperty = "_Color";
-
         private Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 
         /// <summary>A default material: white "_Color".</summary>
         public Material()
         {
             name = "Default-Material";
-            _colors[ColorProperty] = new Color(1f, 1f, 1f, 1f);
+            _colors["_Color"] = new Color(1f, 1f, 1f, 1f);
         }
 
         /// <summary>A copy of source's name and properties.</summary>
         public Material(Material source)
         {
-            if (source == null)
-            {
-                throw new ArgumentNullException("source");
-            }
             name = source.name;
             _colors = new Dictionary<string, Color>(source._colors);
         }
 
         public Color color
         {
-            get { return GetColor(ColorProperty); }
-            set { SetColor(ColorProperty, value); }
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
         }
 
         /// <summary>The named colour; all zero when the material has no such property.</summary>
         public Color GetColor(string propertyName)
         {
             Color c;
-            if (propertyName != null && _colors.TryGetValue(propertyName, out c))
-            {
-                return c;
-            }
-            return new Color(0f, 0f, 0f, 0f);
+            return _colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f);
         }
 
         public void SetColor(string propertyName, Color color)
         {
-            if (propertyName == null)
-            {
-                throw new ArgumentNullException("propertyName");
-            }
             _colors[propertyName] = color;
         }
     }
@@ -133,12 +94,12 @@ namespace UnityEngine
         protected int _width;
         protected int _height;
 
-        public virtual int width
+        public int width
         {
             get { return _width; }
         }
 
-        public virtual int height
+        public int height
         {
             get { return _height; }
         }
@@ -152,10 +113,6 @@ namespace UnityEngine
         /// <summary>A width x height texture, every pixel starting all zero.</summary>
         public Texture2D(int width, int height)
         {
-            if (width < 0 || height < 0)
-            {
-                throw new ArgumentException("Texture2D size must not be negative");
-            }
             _width = width;
             _height = height;
             _pixels = new Color[width * height];
@@ -164,19 +121,11 @@ namespace UnityEngine
         /// <summary>The pixel at (x, y), y up from the bottom row; coordinates outside repeat (Unity's default wrap).</summary>
         public Color GetPixel(int x, int y)
         {
-            if (_width == 0 || _height == 0)
-            {
-                return new Color(0f, 0f, 0f, 0f);
-            }
             return _pixels[Index(x, y)];
         }
 
         public void SetPixel(int x, int y, Color color)
         {
-            if (_width == 0 || _height == 0)
-            {
-                return;
-            }
             _pixels[Index(x, y)] = color;
         }
 
@@ -194,36 +143,23 @@ namespace UnityEngine
     /// </summary>
     public class MovieTexture : Texture
     {
-        private static readonly List<MovieTexture> s_playing = new List<MovieTexture>();
+        internal static readonly List<MovieTexture> s_playing = new List<MovieTexture>();
 
         private float _duration;
-        private bool _loop;
+        public bool loop;
         [NonSerialized] private bool _playing;
         [NonSerialized] private float _time;
 
-        /// <summary>An empty movie (duration 0: it ends on the first frame it plays).</summary>
-        public MovieTexture() : this(0f)
-        {
-        }
-
         /// <summary>A movie of the given length in seconds.</summary>
-        public MovieTexture(float duration, int width = 0, int height = 0)
+        public MovieTexture(float duration)
         {
-            _duration = Math.Max(0f, duration);
-            _width = width;
-            _height = height;
+            _duration = duration;
         }
 
         /// <summary>Length in seconds.</summary>
         public float duration
         {
             get { return _duration; }
-        }
-
-        public bool loop
-        {
-            get { return _loop; }
-            set { _loop = value; }
         }
 
         public bool isPlaying
@@ -254,15 +190,10 @@ namespace UnityEngine
         {
             foreach (var movie in s_playing.ToArray())
             {
-                if (!movie._playing)
-                {
-                    s_playing.Remove(movie);
-                    continue;
-                }
                 movie._time += dt;
                 if (movie._time >= movie._duration)
                 {
-                    if (movie._loop && movie._duration > 0f)
+                    if (movie.loop)
                     {
                         movie._time %= movie._duration;
                     }
@@ -273,74 +204,28 @@ namespace UnityEngine
                 }
             }
         }
-
-        /// <summary>Stops every movie (called when the host resets the scene).</summary>
-        internal static void ResetAll()
-        {
-            foreach (var movie in s_playing.ToArray())
-            {
-                movie.Stop();
-            }
-            s_playing.Clear();
-        }
     }
 
     /// <summary>A flat image on the screen (old GUI layer).</summary>
     public class GUITexture : Behaviour
     {
         // Unity's neutral GUITexture tint is half grey and half alpha.
-        private Color _color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
-        private Texture _texture;
-
-        public Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
-
-        public Texture texture
-        {
-            get { return _texture; }
-            set { _texture = value; }
-        }
+        public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
+        public Texture texture;
     }
 
     /// <summary>A line of text on the screen (old GUI layer).</summary>
     public class GUIText : Behaviour
     {
-        private string _text = "";
-
-        public string text
-        {
-            get { return _text; }
-            set { _text = value; }
-        }
+        public string text = "";
     }
 
     /// <summary>A light's settings.</summary>
     public class Light : Behaviour
     {
-        private Color _color = new Color(1f, 1f, 1f, 1f);
-        private float _intensity = 1f;
-        private float _range = 10f;
-
-        public Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
-
-        public float intensity
-        {
-            get { return _intensity; }
-            set { _intensity = value; }
-        }
-
-        public float range
-        {
-            get { return _range; }
-            set { _range = value; }
-        }
+        public Color color = new Color(1f, 1f, 1f, 1f);
+        public float intensity = 1f;
+        public float range = 10f;
     }
 
     /// <summary>Scene-wide lighting settings.</summary>
@@ -354,7 +239,10 @@ namespace UnityEngine
         internal static void ResetDefaults()
         {
             ambientLight = DefaultAmbientLight;
-            MovieTexture.ResetAll();
+            foreach (var movie in MovieTexture.s_playing.ToArray())
+            {
+                movie.Stop();
+            }
         }
     }
 
@@ -374,15 +262,13 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         private Rect _rect = new Rect(0f, 0f, 1f, 1f);
-        private float _depth;
-        private CameraClearFlags _clearFlags = CameraClearFlags.Skybox;
-        private Color _backgroundColor = new Color(49f / 255f, 77f / 255f, 121f / 255f, 5f / 255f);
-        private int _cullingMask = -1;
-        private float _fieldOfView = 60f;
-        private float _nearClipPlane = 0.3f;
-        private float _farClipPlane = 1000f;
-        [NonSerialized] private bool _aspectSet;
-        [NonSerialized] private float _aspect;
+        public float depth;
+        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+        public Color backgroundColor = new Color(49f / 255f, 77f / 255f, 121f / 255f, 5f / 255f);
+        public int cullingMask = -1;
+
+        /// <summary>Vertical field of view in degrees.</summary>
+        public float fieldOfView = 60f;
 
         /// <summary>The enabled camera on an active scene object tagged "MainCamera" (null when none).</summary>
         public static Camera main
@@ -391,7 +277,7 @@ namespace UnityEngine
             {
                 foreach (var cam in Object.FindObjectsOfType<Camera>())
                 {
-                    if (cam != null && cam.enabled && cam.CompareTag("MainCamera"))
+                    if (cam.enabled && cam.CompareTag("MainCamera"))
                     {
                         return cam;
                     }
@@ -426,81 +312,20 @@ namespace UnityEngine
             get { return (int)Math.Floor(_rect.height * Screen.height + 0.5f); }
         }
 
-        public float depth
-        {
-            get { return _depth; }
-            set { _depth = value; }
-        }
-
-        public CameraClearFlags clearFlags
-        {
-            get { return _clearFlags; }
-            set { _clearFlags = value; }
-        }
-
-        public Color backgroundColor
-        {
-            get { return _backgroundColor; }
-            set { _backgroundColor = value; }
-        }
-
-        public int cullingMask
-        {
-            get { return _cullingMask; }
-            set { _cullingMask = value; }
-        }
-
-        /// <summary>Vertical field of view in degrees.</summary>
-        public float fieldOfView
-        {
-            get { return _fieldOfView; }
-            set { _fieldOfView = value; }
-        }
-
-        /// <summary>Width over height: of the pixel rect unless set.</summary>
-        public float aspect
-        {
-            get
-            {
-                if (_aspectSet)
-                {
-                    return _aspect;
-                }
-                float w = _rect.width * Screen.width;
-                float h = _rect.height * Screen.height;
-                return h > 0f ? w / h : 1f;
-            }
-            set
-            {
-                _aspect = value;
-                _aspectSet = true;
-            }
-        }
-
         /// <summary>
-        /// The ray from the near plane through a screen point (pixels from the bottom left of the
-        /// screen; z ignored), for a perspective camera at the transform's position and rotation.
+        /// The ray from the near plane (0.3) through a screen point (pixels from the bottom left of
+        /// the screen; z ignored), for a perspective camera at the transform's position and rotation.
         /// </summary>
         public Ray ScreenPointToRay(Vector3 position)
         {
-            float px = _rect.x * Screen.width;
-            float py = _rect.y * Screen.height;
             float pw = _rect.width * Screen.width;
             float ph = _rect.height * Screen.height;
+            float vx = (position.x - _rect.x * Screen.width) / pw;
+            float vy = (position.y - _rect.y * Screen.height) / ph;
+            float tanHalf = (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0);
+            var local = new Vector3((vx * 2f - 1f) * tanHalf * (pw / ph), (vy * 2f - 1f) * tanHalf, 1f);
             Quaternion rotation = transform.rotation;
-            Vector3 origin = transform.position;
-            if (pw <= 0f || ph <= 0f)
-            {
-                return new Ray(origin, rotation * new Vector3(0f, 0f, 1f));
-            }
-
-            float vx = (position.x - px) / pw;
-            float vy = (position.y - py) / ph;
-            float tanHalf = (float)Math.Tan(_fieldOfView * 0.5f * Math.PI / 180.0);
-            var local = new Vector3((vx * 2f - 1f) * tanHalf * aspect, (vy * 2f - 1f) * tanHalf, 1f);
-            Vector3 nearPoint = origin + rotation * (local * _nearClipPlane);
-            Vector3 direction = (rotation * local).normalized;
-            return new Ray(nearPoint, direction);
+            return new Ray(transform.position + rotation * (local * 0.3f), (rotation * local).normalized);
         }
     }
 }

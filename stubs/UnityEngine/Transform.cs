@@ -15,12 +15,6 @@ namespace UnityEngine
         [NonSerialized] internal Transform _parent;
         [NonSerialized] internal List<Transform> _children = new List<Transform>();
 
-        protected Transform()
-        {
-        }
-
-        // ---- Local pose ----
-
         public Vector3 localPosition
         {
             get { return _localPosition; }
@@ -38,8 +32,6 @@ namespace UnityEngine
             get { return _localScale; }
             set { _localScale = value; }
         }
-
-        // ---- World pose ----
 
         public Vector3 position
         {
@@ -62,26 +54,22 @@ namespace UnityEngine
         public Vector3 forward
         {
             get { return rotation * Vector3.forward; }
-            set { rotation = Quaternion.LookRotation(value); }
         }
 
         public Vector3 right
         {
             get { return rotation * Vector3.right; }
-            set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
         public Vector3 up
         {
             get { return rotation * Vector3.up; }
-            set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
         }
 
         public Matrix4x4 worldToLocalMatrix
         {
             get
             {
-                // (T R S)^-1 = S^-1 R^-1 T^-1, then the parent's world-to-local before it.
                 Vector3 inverseScale = new Vector3(Inverse(_localScale.x), Inverse(_localScale.y), Inverse(_localScale.z));
                 Matrix4x4 inverseLocal = Matrix4x4.Scale(inverseScale)
                     * Matrix4x4.Rotate(Quaternion.Inverse(_localRotation))
@@ -100,17 +88,10 @@ namespace UnityEngine
             return new Vector3(v.x * Inverse(s.x), v.y * Inverse(s.y), v.z * Inverse(s.z));
         }
 
-        // ---- Conversions ----
-
         public Vector3 TransformPoint(Vector3 position)
         {
             Vector3 p = _localPosition + _localRotation * Vector3.Scale(_localScale, position);
             return (object)_parent == null ? p : _parent.TransformPoint(p);
-        }
-
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
         }
 
         public Vector3 InverseTransformPoint(Vector3 position)
@@ -124,55 +105,10 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 TransformDirection(float x, float y, float z)
-        {
-            return TransformDirection(new Vector3(x, y, z));
-        }
-
-        // ---- Moving ----
-
         /// <summary>Moves along the transform's own axes.</summary>
-        public void Translate(Vector3 translation)
-        {
-            position = position + TransformDirection(translation);
-        }
-
         public void Translate(float x, float y, float z)
         {
-            Translate(new Vector3(x, y, z));
-        }
-
-        /// <summary>Moves along relativeTo's axes (world axes when null).</summary>
-        public void Translate(Vector3 translation, Transform relativeTo)
-        {
-            position = position + ((object)relativeTo != null ? relativeTo.TransformDirection(translation) : translation);
-        }
-
-        /// <summary>Turns about the transform's own axes by these Euler angles (degrees).</summary>
-        public void Rotate(Vector3 eulers)
-        {
-            _localRotation = _localRotation * Quaternion.Euler(eulers);
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle));
-        }
-
-        /// <summary>Turns about a local axis by angle degrees.</summary>
-        public void Rotate(Vector3 axis, float angle)
-        {
-            _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Transform target, Vector3 worldUp)
-        {
-            LookAt(target.position, worldUp);
+            position = position + TransformDirection(new Vector3(x, y, z));
         }
 
         public void LookAt(Vector3 worldPosition)
@@ -191,8 +127,6 @@ namespace UnityEngine
             rotation = Quaternion.LookRotation(direction, worldUp);
         }
 
-        // ---- Hierarchy ----
-
         public Transform parent
         {
             get { return _parent; }
@@ -206,16 +140,7 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
-            if (index < 0 || index >= _children.Count)
-            {
-                throw new UnityException("Transform child out of bounds");
-            }
             return _children[index];
-        }
-
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
         }
 
         /// <summary>Moves under parent (null: to the root); keeps the world pose when worldPositionStays.</summary>
@@ -224,14 +149,6 @@ namespace UnityEngine
             if (ReferenceEquals(parent, _parent))
             {
                 return;
-            }
-            for (Transform t = parent; (object)t != null; t = t._parent)
-            {
-                if (ReferenceEquals(t, this))
-                {
-                    Debug.LogError("SetParent: cannot parent " + name + " under itself or its own child.");
-                    return;
-                }
             }
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
@@ -260,52 +177,14 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A descendant by name or "a/b" path, or null.</summary>
-        public Transform Find(string name)
-        {
-            Transform current = this;
-            foreach (string part in name.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in current._children)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if ((object)next == null)
-                {
-                    return null;
-                }
-                current = next;
-            }
-            return current;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return _children.ToArray().GetEnumerator();
         }
     }
 
-    /// <summary>A UI element's transform: a Transform with a size and anchors (no layout is done).</summary>
+    /// <summary>A UI element's transform (no layout is done).</summary>
     public sealed class RectTransform : Transform
     {
-        internal Vector2 _sizeDelta = new Vector2(100f, 100f);
-        internal Vector2 _anchorMin = new Vector2(0.5f, 0.5f);
-        internal Vector2 _anchorMax = new Vector2(0.5f, 0.5f);
-        internal Vector2 _pivot = new Vector2(0.5f, 0.5f);
-
-        public RectTransform()
-        {
-        }
-
-        /// <summary>The local rectangle: sizeDelta placed around the pivot.</summary>
-        public Rect rect
-        {
-            get { return new Rect(-_pivot.x * _sizeDelta.x, -_pivot.y * _sizeDelta.y, _sizeDelta.x, _sizeDelta.y); }
-        }
     }
 }
