@@ -117,11 +117,6 @@ namespace UnityEngine
             _mousePosition = Vector3.zero;
         }
 
-        internal static void SetMousePosition(Vector3 position)
-        {
-            _mousePosition = position;
-        }
-
         /// <summary>Start of a frame: what was pressed or held since the last frame takes effect.</summary>
         internal static void BeginFrame()
         {

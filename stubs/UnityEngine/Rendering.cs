@@ -93,16 +93,6 @@ namespace UnityEngine
     {
         protected int _width;
         protected int _height;
-
-        public int width
-        {
-            get { return _width; }
-        }
-
-        public int height
-        {
-            get { return _height; }
-        }
     }
 
     /// <summary>A texture with pixels the scripts read and write (colour ramps, overlays).</summary>
@@ -154,12 +144,6 @@ namespace UnityEngine
         public MovieTexture(float duration)
         {
             _duration = duration;
-        }
-
-        /// <summary>Length in seconds.</summary>
-        public float duration
-        {
-            get { return _duration; }
         }
 
         public bool isPlaying

@@ -23,6 +23,5 @@ namespace UnityEngine.UI
     /// <summary>A UI image showing a texture.</summary>
     public class RawImage : Graphic
     {
-        public Texture texture;
     }
 }
