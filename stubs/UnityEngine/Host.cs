@@ -5,6 +5,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -35,14 +36,7 @@ namespace UnityEngine
         /// physics, lighting and audio back to defaults; screen 1280x720; Random seeded.</summary>
         public static void Reset(int seed = 1)
         {
-            foreach (GameObject go in _objects)
-            {
-                go._destroyed = true;
-                foreach (Component c in go._components)
-                {
-                    c._destroyed = true;
-                }
-            }
+            _objects.ForEach(MarkDestroyed);
             _objects.Clear();
             _pendingDestroy.Clear();
             _levels.Clear();
@@ -251,16 +245,19 @@ namespace UnityEngine
         /// checked when it is reached, so the phases see what earlier calls changed.</summary>
         private static IEnumerable<MonoBehaviour> Behaviours()
         {
-            foreach (GameObject go in Snapshot())
+            return BehavioursOf(Snapshot().Where(IsLive)).Where(mb => !mb._destroyed);
+        }
+
+        /// <summary>The behaviours on these objects, in their order; each object's components are
+        /// read when it is reached.</summary>
+        private static IEnumerable<MonoBehaviour> BehavioursOf(IEnumerable<GameObject> objects)
+        {
+            foreach (GameObject go in objects)
             {
-                if (!IsLive(go))
-                {
-                    continue;
-                }
                 foreach (Component c in go._components.ToArray())
                 {
                     var mb = c as MonoBehaviour;
-                    if ((object)mb != null && !mb._destroyed)
+                    if ((object)mb != null)
                     {
                         yield return mb;
                     }
@@ -269,12 +266,22 @@ namespace UnityEngine
         }
 
         /// <summary>go and its descendants, parents first.</summary>
-        private static void CollectTree(GameObject go, List<GameObject> result)
+        private static List<GameObject> Tree(GameObject go)
         {
-            result.Add(go);
+            var result = new List<GameObject> { go };
             foreach (Transform child in go._transform._children)
             {
-                CollectTree(child._gameObject, result);
+                result.AddRange(Tree(child._gameObject));
+            }
+            return result;
+        }
+
+        private static void MarkDestroyed(GameObject go)
+        {
+            go._destroyed = true;
+            foreach (Component c in go._components)
+            {
+                c._destroyed = true;
             }
         }
 
@@ -284,18 +291,9 @@ namespace UnityEngine
         /// activation in the scene, OnEnable/OnDisable as they become live or stop being live.</summary>
         internal static void SyncTree(GameObject root)
         {
-            var all = new List<GameObject>();
-            CollectTree(root, all);
-            foreach (GameObject go in all)
+            foreach (MonoBehaviour mb in BehavioursOf(Tree(root)))
             {
-                foreach (Component c in go._components.ToArray())
-                {
-                    var mb = c as MonoBehaviour;
-                    if ((object)mb != null)
-                    {
-                        SyncComponent(mb);
-                    }
-                }
+                SyncComponent(mb);
             }
         }
 
@@ -554,28 +552,13 @@ namespace UnityEngine
 
         private static void DestroyGameObject(GameObject go)
         {
-            var all = new List<GameObject>();
-            CollectTree(go, all);
-            foreach (GameObject g in all)
+            List<GameObject> all = Tree(go);
+            foreach (MonoBehaviour mb in BehavioursOf(all))
             {
-                foreach (Component c in g._components.ToArray())
-                {
-                    var mb = c as MonoBehaviour;
-                    if ((object)mb != null)
-                    {
-                        EndBehaviour(mb);
-                    }
-                }
+                EndBehaviour(mb);
             }
             go._transform.AttachTo(null);
-            foreach (GameObject g in all)
-            {
-                g._destroyed = true;
-                foreach (Component c in g._components)
-                {
-                    c._destroyed = true;
-                }
-            }
+            all.ForEach(MarkDestroyed);
         }
 
         // ================= Levels =================
