@@ -359,9 +359,13 @@ public class EntityController : VoxelAnimController
     private void ApplyHit(EntityController controller)
     {
         if (CurrentStateId == EntityStateId.Heal)
+        {
             controller.ReceiveHealing(CurrAnimation.Damage);
+        }
         else
+        {
             controller.TakeDamage(CurrAnimation.Damage, this.gameObject);
+        }
     }
 
     // Death state stuff

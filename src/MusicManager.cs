@@ -117,16 +117,15 @@ public class MusicManager : Singleton<MusicManager>
         }
 
         // Playing last frame and not now, without PlayTrack stopping it: the track ran out.
-        bool sceneTrackPlaying = SceneTrackIsPlaying();
-        if (_sceneTrackWasPlaying && !sceneTrackPlaying && SceneTrack != null)
+        bool sceneTrackRanOut = _sceneTrackWasPlaying && !SceneTrackIsPlaying();
+        _sceneTrackWasPlaying = SceneTrackIsPlaying();
+        if (sceneTrackRanOut)
         {
-            _sceneTrackWasPlaying = false;
             var gameManager = Singleton<GameManager>.Instance;
             if (gameManager != null)
             {
                 gameManager.TrackComplete();
             }
         }
-        _sceneTrackWasPlaying = sceneTrackPlaying;
     }
 }

@@ -96,7 +96,9 @@ public class SurvivorPickupBehavior : AiBehavior
                                     // The scan stops at the first free object that passes the
                                     // tile and path checks.
                                     if (_objectToPickup != null)
+                                    {
                                         break;
+                                    }
                                 }
                             }
                         }
