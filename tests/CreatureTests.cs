@@ -90,6 +90,24 @@ public class CreatureTests
     }
 
     [Fact]
+    public void KickedEntityOnTheFloorSlowsByFrictionBackToBase()
+    {
+        EntityController entity = null;
+        Scenes.Load(() =>
+        {
+            Block(V(0, -0.5f, 0), V(40, 1, 40));
+            entity = Entity(V(0, 0, 0), "Untagged", Anim(AnimId.Idle));
+            Body(entity).useGravity = true;
+        });
+        Host.Step();
+        entity.ReceiveKick(V(6, 0, 0));
+        Host.Run(2f);
+        Assert.Equal(EntityStateId.Base, entity.CurrentStateId);
+        Assert.InRange(entity.transform.position.x, 2.5f, 3.5f);
+        Assert.Empty(Host.Exceptions);
+    }
+
+    [Fact]
     public void AiRunsTheLastApplicable()
     {
         Probe first = null, last = null;

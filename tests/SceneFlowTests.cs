@@ -88,7 +88,7 @@ public class SceneFlowTests
             s.VideoTrack = Video(2f);
             Object.FindObjectOfType<GameManager>().TransitionScene = true;
         }));
-        Host.AddLevel("Cave", null);
+        Host.AddLevel("Cave", () => Scenes.Play());
         Host.AddLevel("Title", null);
         Host.LoadLevel("Forest");
         Host.Run(1.5f);
@@ -107,6 +107,9 @@ public class SceneFlowTests
         Assert.Equal(2f, Object.FindObjectOfType<Light>().intensity, 3);
         Host.Run(2f);
         Assert.Equal(expected, Application.loadedLevelName);
+        // Each level starts from the default ambient light, not the black the fade-out left.
+        Host.Run(1.5f);
+        Assert.Equal(new Color(0.2f, 0.2f, 0.2f), RenderSettings.ambientLight);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -185,6 +188,7 @@ public class SceneFlowTests
     [InlineData(KeyCode.N, "Transition")]
     [InlineData(KeyCode.R, "Test")]
     [InlineData(KeyCode.Alpha2, "Second")]
+    [InlineData(KeyCode.Alpha9, null)]
     public void CtrlLevelKeysFadeOutAndLoad(KeyCode key, string expected)
     {
         Scenes.Load(() => Scenes.Play());
@@ -197,8 +201,9 @@ public class SceneFlowTests
         Host.Run(0.5f);
         Assert.True(gameManager != null);
         Host.Run(0.7f);
-        Assert.True(gameManager == null);
-        Assert.Equal(expected, Application.loadedLevelName);
+        // A level index not in the build list logs an error and the level stays.
+        Assert.Equal(expected == null, gameManager != null);
+        Assert.Equal(expected ?? "Test", Application.loadedLevelName);
         Assert.Empty(Host.Exceptions);
     }
 
@@ -218,6 +223,10 @@ public class SceneFlowTests
         Host.Hold(KeyCode.LeftControl, true);
         Key(KeyCode.RightBracket);
         Check(2f, 0f);
+        // The track keeps pace with the game: half a real second is one game and one track second.
+        float trackTime = track.time;
+        Host.Run(0.5f);
+        Assert.Equal(1f, track.time - trackTime, 3);
         Key(KeyCode.LeftBracket);
         Check(1f, 1f);
         Key(KeyCode.M);

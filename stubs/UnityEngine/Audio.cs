@@ -1,5 +1,5 @@
 // Stand-in for Unity's AudioClip and AudioSource: sample data and play state only, nothing is heard.
-// A playing source's time advances with game time (Host.Step calls AudioSource.AdvanceAll).
+// A playing source's time advances in real time (Host.Step calls AudioSource.AdvanceAll).
 using System;
 using System.Collections.Generic;
 
@@ -56,7 +56,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Plays a clip in game time: time advances by deltaTime times pitch while playing; the end of
+    /// Plays a clip in real time: time advances by the unscaled frame time times pitch while playing; the end of
     /// the clip wraps when loop is set, else the source stops with time back to 0.
     /// </summary>
     public class AudioSource : Behaviour

@@ -87,6 +87,7 @@ namespace UnityEngine
             }
             _pendingDestroy.Clear();
 
+            RenderSettings.ResetDefaults();
             Application._loadedLevelName = name ?? "";
             Time._timeSinceLevelLoad = 0;
             int index = _levels.FindIndex(l => l.Name == name);
@@ -110,8 +111,9 @@ namespace UnityEngine
             float dt = Time.deltaTime;
 
             RunStarts();
-            AudioSource.AdvanceAll(dt);
-            MovieTexture.AdvanceAll(dt);
+            // Sound and movies play in real time: the unscaled frame time.
+            AudioSource.AdvanceAll(deltaTime);
+            MovieTexture.AdvanceAll(deltaTime);
             ParticleSystem.AdvanceAll(dt);
             Physics.Simulate(dt);
             Broadcast("Update");
@@ -572,6 +574,11 @@ namespace UnityEngine
 
         internal static void RequestLevel(int index)
         {
+            if (index < 0 || index >= _levels.Count)
+            {
+                Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
             RequestLevel(_levels[index].Name);
         }
     }

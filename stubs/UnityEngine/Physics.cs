@@ -198,7 +198,7 @@ namespace UnityEngine
                     Quaternion turn = Quaternion.AngleAxis(speed * dt * Mathf.Rad2Deg, body.angularVelocity / speed);
                     body.transform.rotation = turn * body.transform.rotation;
                 }
-                PushOut(body, colliders, owners);
+                PushOut(body, colliders, owners, dt);
             }
 
             UpdateContacts(colliders, owners);
@@ -206,9 +206,10 @@ namespace UnityEngine
 
         // Resolves the deepest overlap first (by volume), then looks again, so a body sliding over
         // a seam between two boxes is lifted by the one it stands on rather than stopped by the edge
-        // of the next.
-        private static void PushOut(Rigidbody body, List<Collider> colliders, Rigidbody[] owners)
+        // of the next. A body pushed up out of what it rests on feels friction.
+        private static void PushOut(Rigidbody body, List<Collider> colliders, Rigidbody[] owners, float dt)
         {
+            bool grounded = false;
             for (int iteration = 0; iteration < 8; iteration++)
             {
                 float bestVolume = 0f;
@@ -256,7 +257,7 @@ namespace UnityEngine
                 }
                 if (bestAxis < 0)
                 {
-                    return;
+                    break;
                 }
                 Vector3 move = Vector3.zero;
                 move[bestAxis] = bestSign * bestDepth;
@@ -264,6 +265,13 @@ namespace UnityEngine
                 Vector3 v = body.velocity;
                 v[bestAxis] = 0f;
                 body.velocity = v;
+                grounded |= bestAxis == 1 && bestSign > 0f;
+            }
+            if (grounded)
+            {
+                // The default material's friction (dynamic 0.6) slows a body on what it rests on.
+                Vector3 slide = Vector3.MoveTowards(new Vector3(body.velocity.x, 0f, body.velocity.z), Vector3.zero, 0.6f * 9.81f * dt);
+                body.velocity = new Vector3(slide.x, body.velocity.y, slide.z);
             }
         }
 

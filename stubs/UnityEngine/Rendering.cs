@@ -128,7 +128,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A video texture: plays for its duration in game time (Host.Step calls AdvanceAll), again
+    /// A video texture: plays for its duration in real time (Host.Step calls AdvanceAll), again
     /// and again when loop is set; isPlaying falls to false at the end otherwise.
     /// </summary>
     public class MovieTexture : Texture
