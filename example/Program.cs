@@ -13,6 +13,7 @@ public static class Program
     private const float BeatsPerSecond = 2.5f;
     private static float _nextLine = 0.5f;
     private static GameObject _crate;
+    private static GameObject _firstCreature;
 
     public static int Main()
     {
@@ -63,10 +64,10 @@ public static class Program
         // GameManager's state is private; this is what shows of it: the lights fade in before the
         // scene track starts, the state is Play while it plays, and they fade out after it ends.
         string state = music.SceneTrackIsPlaying() ? "Play" : music.SceneTrack == null ? "FadeIn" : "FadeOut";
-        Console.WriteLine(string.Format("{0,5:0.0}s {1} state={2,-7} light={3:0.00} beat={4,2} rms={5:0.000} player={6} creatures={7} crate={8}",
+        Console.WriteLine(string.Format("{0,5:0.0}s {1} state={2,-7} light={3:0.00} beat={4,2} rms={5:0.000} player={6} creatures={7} first={8} crate={9}",
             Time.timeSinceLevelLoad, Application.loadedLevelName, state, Object.FindObjectOfType<Light>().intensity,
             music.BeatCount, music.RmsValue, format(GameObject.FindGameObjectWithTag(Const.Tag.Player).transform.position),
-            Object.FindObjectsOfType<AiController>().Length, format(_crate.transform.position)));
+            Object.FindObjectsOfType<AiController>().Length, format(_firstCreature.transform.position), format(_crate.transform.position)));
     }
 
     private static void BuildTitle()
@@ -104,10 +105,17 @@ public static class Program
         Box("Floor", new Vector3(0f, -0.5f, 0f), Const.Tag.Ground, 0).transform.localScale = new Vector3(40f, 1f, 40f);
 
         Box("Player", new Vector3(0f, 0.5f, 0f), Const.Tag.Player, Const.Layer.Player, typeof(Rigidbody), typeof(PlayerController));
+        // Creatures stand with their pivot at their feet, on the ground tiles' path nodes (y 0).
         for (int i = 0; i < 3; i++)
         {
-            Box("Creature" + i, new Vector3(-5f + 5f * i, 0.5f, 5f), Const.Tag.NPC, Const.Layer.NPC, typeof(Rigidbody),
-                typeof(WanderBehavior), typeof(Pathfinding), typeof(EnemyController)).GetComponent<EnemyController>().MoveSpeed = 2f;
+            GameObject creature = Box("Creature" + i, new Vector3(-5f + 5f * i, 0f, 5f), Const.Tag.NPC, Const.Layer.NPC, typeof(Rigidbody),
+                typeof(WanderBehavior), typeof(Pathfinding), typeof(EnemyController));
+            creature.GetComponent<EnemyController>().MoveSpeed = 2f;
+            creature.GetComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 0f);
+            if (i == 0)
+            {
+                _firstCreature = creature;
+            }
         }
         _crate = Box("Crate", new Vector3(7.5f, 0.5f, 0f), Const.Tag.Prop, Const.Layer.Prop, typeof(Rigidbody), typeof(PhysicsObjectKickResponder));
         _crate.GetComponent<Rigidbody>().drag = 1f;

@@ -21,7 +21,7 @@ public class AspectUtility : MonoBehaviour {
 		_cam = GetComponent<Camera>();
 		if(!_cam) {
 			_cam = Camera.main;
-			Debug.Log("Setting the main camera " + _cam.name);
+			Debug.Log("Setting the main camera " + (_cam ? _cam.name : "(none)"));
 		} else {
 			Debug.Log("Setting the main camera " + _cam.name);
 		}

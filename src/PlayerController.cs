@@ -51,6 +51,13 @@ public class PlayerController : EntityController
 
     private void UpdateMoveInput()
     {
+        // A sleeping or dead player takes no move or face input.
+        if (CurrentStateId == EntityStateId.Sleep || CurrentStateId == EntityStateId.Death)
+        {
+            EntityMoveDirection = Vector3.zero;
+            return;
+        }
+
         Vector3 camForward = Vector3.forward;
         Vector3 camRight = Vector3.right;
         Camera cam = Camera.main;

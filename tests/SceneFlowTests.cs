@@ -173,6 +173,7 @@ public class SceneFlowTests
         Assert.Equal(EntityStateId.Sleep, player.CurrentStateId);
         Assert.Equal(AnimId.Death, player.ActiveAnimId);
         Assert.Equal(Vector3.zero, player.transform.position);
+        Assert.Equal(Vector3.forward, player.transform.forward);
 
         Host.SetAxis("Horizontal", 0f);
         Host.Run(1.5f);
@@ -181,6 +182,9 @@ public class SceneFlowTests
         Assert.Equal(AnimId.Idle, player.ActiveAnimId);
         Host.Run(1.2f);
         Assert.Equal(20f, CameraDistance(player), 3);
+        Host.SetAxis("Horizontal", 1f);
+        Host.Step();
+        Assert.Equal(Vector3.right, player.EntityFaceDirection);
         Assert.Empty(Host.Exceptions);
     }
 

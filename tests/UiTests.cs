@@ -218,6 +218,9 @@ public class UiTests
             }
         }
         Assert.Empty(Host.Exceptions);
+        // With no camera, Awake reaches its own check ("No camera available") and throws nothing.
+        Scenes.Load(() => new GameObject("NoCamera").AddComponent<AspectUtility>());
+        Assert.Empty(Host.Exceptions);
     }
 
     [Fact]
