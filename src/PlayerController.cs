@@ -19,14 +19,17 @@ public class PlayerController : EntityController
         UpdateMoveInput();
         base.Update();
 
-        // After the base update, so the kick goes along this frame's facing. A sleeping or dead
-        // player does not interact.
-        if (Input.GetButtonDown(Const.Input.Interact)
-            && CurrentStateId != EntityStateId.Sleep
-            && CurrentStateId != EntityStateId.Death)
+        // After the base update, so the kick goes along this frame's facing.
+        if (Input.GetButtonDown(Const.Input.Interact) && TakesInput)
         {
             Interact();
         }
+    }
+
+    /// <summary>A sleeping or dead player takes no move, face or interact input.</summary>
+    private bool TakesInput
+    {
+        get { return CurrentStateId != EntityStateId.Sleep && CurrentStateId != EntityStateId.Death; }
     }
 
     /// <summary>
@@ -51,8 +54,7 @@ public class PlayerController : EntityController
 
     private void UpdateMoveInput()
     {
-        // A sleeping or dead player takes no move or face input.
-        if (CurrentStateId == EntityStateId.Sleep || CurrentStateId == EntityStateId.Death)
+        if (!TakesInput)
         {
             EntityMoveDirection = Vector3.zero;
             return;
