@@ -138,7 +138,7 @@ public class AttackBehavior : AiBehavior {
             // Make sure the object has a valid tag and isnt dead.
             if (TargetTagList != null && TargetTagList.Contains(colliderObject.gameObject.tag)) {
                 EntityController other = colliderObject.gameObject.GetComponent<EntityController>();
-                if (other.Health <= 0f) {
+                if (other == null || other.Health <= 0f) {
                     continue;
                 }
                 if (target == null) {

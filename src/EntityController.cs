@@ -340,7 +340,7 @@ public class EntityController : VoxelAnimController
             // sphere.
             foreach (var c in hitColliders)
             {
-                if (AttackTargetTagList.Contains(c.gameObject.tag))
+                if (AttackTargetTagList.Contains(c.gameObject.tag) && c.gameObject.GetComponent<EntityController>() != null)
                 {
                     var controller = c.gameObject.GetComponent<EntityController>();
                     ApplyHit(controller);

@@ -88,9 +88,11 @@ public class GlitchScreenOverlayEffect : MonoBehaviour
 	    }
 	    else
 	    {
-		    // Stopping the track clears the texture but leaves the overlay enabled and the show
-		    // timer as it was.
-		    _screenOverlay.texture = null;
+		    // Stopping the track hides any glitch being shown.
+		    _screenOverlay.enabled		= false;
+		    _screenOverlay.texture		= null;
+		    _glitchShowTimer			= 0;
+		    _showingGlitch 				= false;
 	    }
     }
 }

@@ -153,7 +153,7 @@ public class RollToBeatBehavior : AiBehavior
             float timeFrac = Singleton<MusicManager>.Instance.TimeInBeats % 1.0f;
 
             // Increase pitch
-            if(SpinSound.time < SpinSound.clip.length)
+            if(SpinSound != null && SpinSound.time < SpinSound.clip.length)
             {
                 // Pitch stops rising once playback reaches the end of the clip.
                 SpinSound.pitch += _acceleration * Time.deltaTime;

@@ -122,7 +122,7 @@ public class SeedBankMammothTrigger : MonoBehaviour
 	private System.Collections.IEnumerator FadeToNextSceneEnumerator()
 	{
 		var audioSource = gameObject.GetComponent<AudioSource>();
-		while (audioSource.time < audioSource.clip.length - 0.05f) yield return null;
+		while (audioSource.isPlaying && audioSource.time < audioSource.clip.length - 0.05f) yield return null;
 		_dogeItPanel.TitleText.TypeOut = true;
 		yield return new WaitForSeconds(_dogeItPanel.TitleText.UncorruptTime);
 		yield return new WaitForSeconds(1f);

@@ -422,18 +422,18 @@ public class TileMap : MonoBehaviour
                     if (Application.isPlaying && WrapInGame && !Mathf.Approximately(_intBounds.width, 0))
                     {
                         mapOffset.x = 0;
-                        // Shifts the coordinate by the map width until it falls within xMin..xMax.
+                        // Shifts the coordinate by the column count until it falls within xMin..xMax.
                         // mapOffset moves the visual by the same distance in world units, so the
                         // tile appears where the camera sees it.
                         while (finalX < _intBounds.xMin)
                         {
-                            finalX = finalX + (int) _intBounds.width;
-                            mapOffset.x -= _intBounds.width*TileSize;
+                            finalX = finalX + (int) _intBounds.width + 1;
+                            mapOffset.x -= (_intBounds.width + 1)*TileSize;
                         }
                         while (finalX > _intBounds.xMax)
                         {
-                            finalX = finalX - (int)_intBounds.width;
-                            mapOffset.x += _intBounds.width * TileSize;
+                            finalX = finalX - (int)_intBounds.width - 1;
+                            mapOffset.x += (_intBounds.width + 1) * TileSize;
                         }
                     }
                     
@@ -446,13 +446,13 @@ public class TileMap : MonoBehaviour
                             mapOffset.z = 0;
                             while (finalZ < _intBounds.yMin)
                             {
-                                finalZ = finalZ + (int) _intBounds.height;
-                                mapOffset.z -= _intBounds.height*TileSize;
+                                finalZ = finalZ + (int) _intBounds.height + 1;
+                                mapOffset.z -= (_intBounds.height + 1)*TileSize;
                             }
                             while (finalZ > _intBounds.yMax)
                             {
-                                finalZ = finalZ - (int)_intBounds.height;
-                                mapOffset.z += _intBounds.height * TileSize;
+                                finalZ = finalZ - (int)_intBounds.height - 1;
+                                mapOffset.z += (_intBounds.height + 1) * TileSize;
                             }
                         }
 

@@ -59,9 +59,9 @@ public class WanderFloatBehavior : AiBehavior
                     hitObst = true;
                 }
             }
-            // A candidate is accepted only when the cast touches an object tagged Obst. Otherwise
+            // A candidate is accepted only when the cast touches no object tagged Obst. Otherwise
             // the timer stays at zero and another candidate is tried next frame.
-            if(hitObst == true)
+            if(hitObst == false)
             {
                 _wanderTargetPosition = randPos;
                 _wanderDelayTimer = Random.Range(WanderDelayMin, WanderDelayMax); 

@@ -163,7 +163,7 @@ public class CreatureTests
         Scenes.Load(() =>
         {
             Scenes.Play(10f, info => info.SceneTrack = Scenes.Track("Quiet", 10f, 0.1f));
-            Block(V(0, -1, 0), V(20, 1, 20)).tag = Const.Tag.Obst;
+            Block(V(0, -1, 0), V(20, 1, 20));
             over = Ai(V(0, 0, 5));
             Add<WanderFloatBehavior>(over).WanderDistance = 4f;
             tracker = Ai(V(30, 0, 0));
@@ -206,6 +206,7 @@ public class CreatureTests
             attack.TargetTagList = new[] { Const.Tag.NPC };
             near = Entity(V(0, 0, 2), Const.Tag.NPC, Anim(AnimId.Death, 60));
             bystander = Entity(V(1.2f, 0, 2));
+            Block(V(-0.8f, 0.5f, 1.2f), V(0.2f, 0.2f, 0.2f)).tag = Const.Tag.NPC;
             avenger = Entity(V(0, 0, -8));
         });
         Host.Run(0.6f);
@@ -359,8 +360,10 @@ public class CreatureTests
         Assert.Empty(Host.Exceptions);
     }
 
-    [Fact]
-    public void RollerSpinsUpThenRolls()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void RollerSpinsUpThenRolls(bool withSpinSound)
     {
         AiController roller = null;
         Transform spinner = null;
@@ -374,7 +377,7 @@ public class CreatureTests
             var roll = Add<RollToBeatBehavior>(roller);
             roll.TargetPosition = V(7, 0, 0);
             roll.SpinningGameObject = new GameObject("Spinner");
-            roll.SpinSound = Scenes.Track("Spin", 0.5f);
+            roll.SpinSound = withSpinSound ? Scenes.Track("Spin", 0.5f) : null;
             spinner = roll.SpinningGameObject.transform;
             spinner.parent = roller.transform;
         });

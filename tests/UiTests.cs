@@ -352,7 +352,8 @@ public class UiTests
         Assert.False(player.GetComponent<Rigidbody>().useGravity);
         Assert.Equal(0f, player.MoveSpeed);
 
-        Host.Run(0.8f);
+        Host.Run(0.6f);
+        Host.Step(0.2f);
         Assert.True(panel.TitleText.TypeOut);
         Assert.False(panel.DogeItText.TypeOut);
         Host.Run(3.1f);

@@ -138,12 +138,12 @@ public class WorldTests
         });
         Host.Step();
 
-        // Tiles 0..4 wrap by the width 4 (xMax - xMin): world columns 5 and 6 show tiles 1 and 2.
+        // Tiles 0..4 wrap by their 5 columns: world columns 5 and 6 show tiles 0 and 1.
         Assert.Equal(16, map.VizDictionary.Count);
         for (int z = 0; z < 4; z++)
         {
-            Assert.Equal(new Vector3(5, 0, z), map.VizDictionary[map.GetHash(1, z)].transform.localPosition);
-            Assert.Equal(new Vector3(6, 0, z), map.VizDictionary[map.GetHash(2, z)].transform.localPosition);
+            Assert.Equal(new Vector3(5, 0, z), map.VizDictionary[map.GetHash(0, z)].transform.localPosition);
+            Assert.Equal(new Vector3(6, 0, z), map.VizDictionary[map.GetHash(1, z)].transform.localPosition);
             Assert.Equal(new Vector3(4, 0, z), map.VizDictionary[map.GetHash(4, z)].transform.localPosition);
         }
         Assert.Empty(Host.Exceptions);
