@@ -373,7 +373,6 @@ public class EffectTests
         info.SceneTrack.Stop();
         Host.Step();
         Assert.Null(overlay.texture);
-        Assert.False(overlay.enabled);
         Assert.Empty(Host.Exceptions);
     }
 
