@@ -44,9 +44,9 @@ public class AttackBehavior : AiBehavior {
             // Check that it is within the disengage distance threshold.
             if ((Target.transform.position - transform.position).sqrMagnitude < DisengageDistance * DisengageDistance) {
                 // If so have a look that it has an EntityController.
-                EntityController isEntity = Target.GetComponent<EntityController>();
-                if (isEntity != null) {
-                    alive = isEntity.Health > 0f;
+                EntityController targetEntity = Target.GetComponent<EntityController>();
+                if (targetEntity != null) {
+                    alive = targetEntity.Health > 0f;
                 }
             }
 
@@ -62,8 +62,8 @@ public class AttackBehavior : AiBehavior {
             // If we found no valid target, attack the guy who attacked us.
             // Mainly for the flora, so they can fight back against anything that hits them.
             if (Target == null && AiController != null && AiController.LastAttacker != null) {
-                EntityController isEntity = AiController.LastAttacker.GetComponent<EntityController>();
-                if (isEntity.Health > 0f) {
+                EntityController attackerEntity = AiController.LastAttacker.GetComponent<EntityController>();
+                if (attackerEntity.Health > 0f) {
                     Target = AiController.LastAttacker;
                 }
             }

@@ -8,19 +8,19 @@ public class DroneController : AiController
 		{
 			// Hangs the carried object directly below the drone: lowered by the drone's half
 			// height, then by the object's own half height, so the two bounds touch.
-			Vector3 rightHandPosition = transform.position;
+			Vector3 position = transform.position;
 
 			if( BodyCollider != null )
 			{
-				rightHandPosition.y -= BodyCollider.bounds.extents.y;
+				position.y -= BodyCollider.bounds.extents.y;
 			}
 
 			if( go.GetComponent<Collider>() != null )
 			{
-				rightHandPosition.y -= go.GetComponent<Collider>().bounds.extents.y;
+				position.y -= go.GetComponent<Collider>().bounds.extents.y;
 			}
 
-			go.transform.position = rightHandPosition;
+			go.transform.position = position;
 			// The carried object takes the drone's rotation every update, not just its position.
 			go.transform.rotation = transform.rotation;
 		}

@@ -53,10 +53,10 @@ public class EntityController : VoxelAnimController
 
         // The bubble effect scales through SetScale, so it goes along with this controller's own
         // scaling.
-        var blobber = GetComponent<SineWaveBubbleEffect>();
-        if (blobber != null)
+        var bubbleEffect = GetComponent<SineWaveBubbleEffect>();
+        if (bubbleEffect != null)
         {
-            blobber.ScaleAction = SetScale;
+            bubbleEffect.ScaleAction = SetScale;
         }          
 
         _nextBlinkTime = UnityEngine.Random.Range(BlinkTimeMin, BlinkTimeMax);

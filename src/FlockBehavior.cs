@@ -58,7 +58,7 @@ public class FlockBehavior : AiBehavior {
 
             // Keep themselves separated from the things around them.
             // But also keep cohesion with the flock themselves, as long as they arent in our separate range.
-            Vector3 rejoicingVector = Vector3.zero;
+            Vector3 separationVector = Vector3.zero;
             var countClose = 0;
             Vector3 cohesionVector = Vector3.zero;
             var countCohesion = 0;
@@ -75,7 +75,7 @@ public class FlockBehavior : AiBehavior {
                         } else {
                             seperateVector /= 0.1f;
                         }
-                        rejoicingVector += seperateVector;
+                        separationVector += seperateVector;
                         countClose++;
                     } else if (distance > CohesionDistance) {
                         cohesionVector += flockObject.transform.position;
@@ -85,7 +85,7 @@ public class FlockBehavior : AiBehavior {
             }
 
             if (countClose > 0) {
-                rejoicingVector /= countClose;
+                separationVector /= countClose;
             }
 
             // If theres no one for us to stay with, stay with the player
@@ -107,10 +107,10 @@ public class FlockBehavior : AiBehavior {
                 cohesionVector = Vector3.zero;
             }
 
-            rejoicingVector *= SeparationFactor;
+            separationVector *= SeparationFactor;
             cohesionVector *= CohesionFactor;
 
-            Vector3 moveVector = cohesionVector + rejoicingVector;
+            Vector3 moveVector = cohesionVector + separationVector;
             // Only the direction is passed on, so the factors set the blend between separation and
             // cohesion, not the speed. If both vectors are zero the result stays zero.
             moveVector.Normalize();

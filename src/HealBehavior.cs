@@ -114,8 +114,8 @@ public class HealBehavior : AiBehavior
         {
             if (TargetTagList != null && TargetTagList.Contains(c.gameObject.tag))
             {
-                var goc = c.gameObject.GetComponent<EntityController>();
-                if (goc == null || goc.Health <= 0.0f || goc.Health >= goc.MaxHealth)
+                var entity = c.gameObject.GetComponent<EntityController>();
+                if (entity == null || entity.Health <= 0.0f || entity.Health >= entity.MaxHealth)
                     continue;
 
                 // An earlier entry in TargetTagList wins; with equal tags, the first collider

@@ -56,8 +56,8 @@ public class WanderBehavior : AiBehavior
                 if (tileIndex != -1)
                 {
                     Tile tile = tileMap.TileList[tileIndex];
-                    TileSettings tileSet = tileMap.TileSettingsList[tile.PrefabIdx];
-                    if (tileSet.Prefab.tag != Const.Tag.Obst)
+                    TileSettings tileSetting = tileMap.TileSettingsList[tile.PrefabIdx];
+                    if (tileSetting.Prefab.tag != Const.Tag.Obst)
                     {
                         _wanderTargetPosition = randPos;
                         _wanderDelayTimer = Random.Range(WanderDelayMin, WanderDelayMax);
