@@ -75,8 +75,8 @@ public class SurvivorPickupBehavior : AiBehavior
                                         if(tileIndex != -1)
                                         {
                                             Tile            tile        = tileMap.TileList[tileIndex];
-                                            TileSettings    tileSet     = tileMap.TileSettingsList[tile.PrefabIdx];
-                                            if(tileSet.Prefab.tag != Const.Tag.Obst)
+                                            TileSettings    tileSetting = tileMap.TileSettingsList[tile.PrefabIdx];
+                                            if(tileSetting.Prefab.tag != Const.Tag.Obst)
                                             {
                                                 // Test for path
                                                 if (_pathfinding != null)
@@ -85,7 +85,7 @@ public class SurvivorPickupBehavior : AiBehavior
                                                     // result both confirms the object is reachable and
                                                     // becomes the route UpdateBehavior follows.
                                                     _pathfinding.FindPath(this.transform.position, carryableObject.transform.position);
-                                                    if (System.Linq.Enumerable.Any(_pathfinding.Path))
+                                                    if (_pathfinding.Path.Any())
                                                     {
                                                         _objectToPickup = collider.gameObject;
                                                     }
