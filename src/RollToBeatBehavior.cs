@@ -165,15 +165,15 @@ public class RollToBeatBehavior : AiBehavior
             Vector3 moveRight = Vector3.Cross(moveDir, -Vector3.up);
 
             // Rotation around move right
-            float micaAngle = 0.0f;
+            float frameSpinAngle = 0.0f;
             if(timeFrac < 1.0f)
             {
                 // Spin rate is (1/(1−f²) − 1) × 720 degrees per second, so it surges near the
                 // beat: f = 0.5 gives 240°/s, f = 0.9 gives about 3070°/s. The guard keeps the
                 // denominator nonzero.
-                micaAngle = (Time.deltaTime * ((1.0f / (1.0f - (timeFrac * timeFrac))) - 1.0f)) * 720.0f;
+                frameSpinAngle = (Time.deltaTime * ((1.0f / (1.0f - (timeFrac * timeFrac))) - 1.0f)) * 720.0f;
             }
-            Quaternion singleFrameRot = Quaternion.AngleAxis(micaAngle, moveRight);
+            Quaternion singleFrameRot = Quaternion.AngleAxis(frameSpinAngle, moveRight);
             Quaternion spinningObjectTargetRot = SpinningGameObject.transform.rotation;
             spinningObjectTargetRot = singleFrameRot * spinningObjectTargetRot;
             SpinningGameObject.transform.rotation = spinningObjectTargetRot;
@@ -234,8 +234,7 @@ public class RollToBeatBehavior : AiBehavior
             // the end offset as the beat completes. A zero magnitude delta keeps the radius fixed.
             Vector3 pivotOffset = Vector3.RotateTowards(_startPivotOffset, _endPivotOffset, (Mathf.PI * 0.5f) * timeFrac, 0.0f);
             this.transform.position = _pivotPosition + pivotOffset;
-            Quaternion endRotation = Quaternion.Lerp(_startRotation, _endRotation, timeFrac);
-            this.transform.localRotation = endRotation;
+            this.transform.localRotation = Quaternion.Lerp(_startRotation, _endRotation, timeFrac);
         }
     }
     private void ExitRotateMove()
