@@ -28,12 +28,12 @@ public class ColorFlashEffect : MonoBehaviour
 				// For later entries, one channel is drawn from a band that falls as i rises, one
 				// is uniform 0..1 and one is 1; the three are then shuffled among R, G and B.
 				List<float> rgbList = (
-					                      from color in new List<float>
+					                      from channel in new List<float>
 					                      {
 						                      UnityEngine.Random.Range( 1 - i * (1.0f / ColorCount), 1 - i * (0.5f / ColorCount) ),
 						                      UnityEngine.Random.Range( 0f, 1f ),
 						                      1.0f
-					                      } orderby UnityEngine.Random.value select color
+					                      } orderby UnityEngine.Random.value select channel
 				                      ).ToList();
 
 				_colorList.Add( new Color( rgbList[0], rgbList[1], rgbList[2] ) );

@@ -42,11 +42,11 @@ public class FlashEffect : MonoBehaviour
             progress *= 2f;
 
             Color sourceColor = Color.white;
-            Color targetColor = Color.Lerp(sourceColor, TargetColor, progress);
+            Color flashColor = Color.Lerp(sourceColor, TargetColor, progress);
 
             if (_voxelAnimController != null)
             {
-                _voxelAnimController.SetMaterialColor(targetColor);
+                _voxelAnimController.SetMaterialColor(flashColor);
             }
         }
     }

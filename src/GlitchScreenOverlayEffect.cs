@@ -53,21 +53,21 @@ public class GlitchScreenOverlayEffect : MonoBehaviour
 				    _showingGlitch 				= true;
 
 				    //Perform new calcs for timer value
-				    float howFarWeAreThroughEndSection = 1.0f - GlitchStartPercentThroughSong;
+				    float endSectionLength = 1.0f - GlitchStartPercentThroughSong;
 				    // With a start percent of 1 or more the end section has no length, so no new
 				    // interval is computed; this also avoids dividing by zero.
-				    if( howFarWeAreThroughEndSection > 0 )
+				    if( endSectionLength > 0 )
 				    {
 					    // Progress through the section after the start point, 0..1; at 0.825
 					    // through the song with a start of 0.65, this gives 0.5, so glitch gaps
 					    // sit half-way between the start and end ranges.
-					    float endValue = ( Singleton<MusicManager>.Instance.PercentThroughSong - GlitchStartPercentThroughSong ) / howFarWeAreThroughEndSection;
+					    float endSectionProgress = ( Singleton<MusicManager>.Instance.PercentThroughSong - GlitchStartPercentThroughSong ) / endSectionLength;
 
 					    // Subtracting keeps any time left over rather than resetting to zero, so
 					    // the gaps between glitches do not drift.
 					    _glitchTimer -= _timeToNextGlitch;
 
-					    _timeToNextGlitch = UnityEngine.Random.Range( Mathf.Lerp( TimeBetweenGlitchesStartMin, TimeBetweenGlitchesEndMin, endValue ), Mathf.Lerp( TimeBetweenGlitchesStartMax, TimeBetweenGlitchesEndMax, endValue ) );
+					    _timeToNextGlitch = UnityEngine.Random.Range( Mathf.Lerp( TimeBetweenGlitchesStartMin, TimeBetweenGlitchesEndMin, endSectionProgress ), Mathf.Lerp( TimeBetweenGlitchesStartMax, TimeBetweenGlitchesEndMax, endSectionProgress ) );
 					    _glitchShowTime = UnityEngine.Random.Range( GlitchShowTimeMin, GlitchShowTimeMax );
 				    }
 			    }

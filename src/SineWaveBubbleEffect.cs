@@ -20,16 +20,16 @@ public class SineWaveBubbleEffect : MonoBehaviour
 	{
 		// The scale stays near 1, between MinScale and MaxScale; 0.1 of the range shows even in
 		// silence.
-		float syncValue		= Mathfx.Lerp (MinScale, MaxScale, Mathf.Clamp( Singleton<MusicManager>.Instance.RmsValue * 3.0f + 0.1f, 0, 1));
+		float scale		= Mathfx.Lerp (MinScale, MaxScale, Mathf.Clamp( Singleton<MusicManager>.Instance.RmsValue * 3.0f + 0.1f, 0, 1));
 
 		// When a handler is set, it receives the scale instead, and the transform is left alone.
 		if( ScaleAction != null )
 		{
-			ScaleAction( new Vector3( syncValue, syncValue, syncValue ) );
+			ScaleAction( new Vector3( scale, scale, scale ) );
 		}
 		else
 		{
-			transform.localScale = new Vector3( syncValue, syncValue, syncValue );
+			transform.localScale = new Vector3( scale, scale, scale );
 		}
 	}
 }

@@ -15,7 +15,7 @@ public class WaveyRotateEffect : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		float syncValue		= Mathfx.Lerp (0.975f, 1.025f, Mathf.Clamp( Singleton<MusicManager>.Instance.RmsValue * 3.0f + 0.1f, 0, 1));
+		float scale		= Mathfx.Lerp (0.975f, 1.025f, Mathf.Clamp( Singleton<MusicManager>.Instance.RmsValue * 3.0f + 0.1f, 0, 1));
 
 		// Tilts about Z using 0.375 of MaxRotation from the half-time pulse plus 0.125 from the
 		// beat, so the total tilt is capped at half of MaxRotation either way.
@@ -25,6 +25,6 @@ public class WaveyRotateEffect : MonoBehaviour
 		transform.localRotation = _baseRotation * additionalRotation;
 
 		// Scale is set outright each frame, replacing any other scale on this transform.
-		transform.localScale = new Vector3( syncValue, syncValue, syncValue );
+		transform.localScale = new Vector3( scale, scale, scale );
 	}
 }
