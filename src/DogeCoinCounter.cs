@@ -14,16 +14,16 @@ public class DogeCoinCounter : MonoBehaviour
 
     GameObject[] _coinArray;
     int _currentCoinActiveCount;
-    GoTweenConfig _refillTweenConfig1;
-    GoTweenConfig _refillTweenConfig2;
+    GoTweenConfig _refillScaleUpConfig;
+    GoTweenConfig _refillScaleDownConfig;
 
     // Use this for initialization
     void Start()
     {
         if (DogeCoinData != null && DogeCoinData.DogeCoinPrefab != null)
         {
-            _refillTweenConfig1 = new GoTweenConfig().scale(Vector3.one * DogeCoinData.RefillTweenScale);
-            _refillTweenConfig2 = new GoTweenConfig().scale(Vector3.one * DogeCoinData.ActiveScale);
+            _refillScaleUpConfig = new GoTweenConfig().scale(Vector3.one * DogeCoinData.RefillTweenScale);
+            _refillScaleDownConfig = new GoTweenConfig().scale(Vector3.one * DogeCoinData.ActiveScale);
 
             _coinCount = Singleton<GameManager>.Instance.CoinCount;
             // The count is read once in Start, so later changes to CoinCount are not shown.
@@ -34,7 +34,7 @@ public class DogeCoinCounter : MonoBehaviour
 
             for (int i = 0; i < _coinCount; ++i)
             {
-                float currOffset = (float)(i) - centerOffset;
+                float currOffset = i - centerOffset;
                 GameObject dogeCoinObject = (GameObject)Instantiate(DogeCoinData.DogeCoinPrefab);
                 if (dogeCoinObject != null)
                 {
@@ -82,21 +82,21 @@ public class DogeCoinCounter : MonoBehaviour
                         // colour, then scales down with a coin sound.
                         chain.appendDelay(2f);
                         // animation up
-                        GoTween t1 = new GoTween(coin.transform, DogeCoinData.RefillTweenDuration * 0.5f, _refillTweenConfig1);
-                        t1.setOnBeginHandler((AbstractGoTween t) =>
+                        GoTween scaleUpTween = new GoTween(coin.transform, DogeCoinData.RefillTweenDuration * 0.5f, _refillScaleUpConfig);
+                        scaleUpTween.setOnBeginHandler((AbstractGoTween t) =>
                         {
                             BwoingSound.Play();
                             coin.GetComponentInChildren<Renderer>().material.color = DogeCoinData.DogeCoinActiveColor;
                         });
-                        chain.append(t1);
+                        chain.append(scaleUpTween);
 
                         // animation down
-                        GoTween t2 = new GoTween(coin.transform, DogeCoinData.RefillTweenDuration * 0.5f, _refillTweenConfig2);
-                        t2.setOnBeginHandler((AbstractGoTween t) =>
+                        GoTween scaleDownTween = new GoTween(coin.transform, DogeCoinData.RefillTweenDuration * 0.5f, _refillScaleDownConfig);
+                        scaleDownTween.setOnBeginHandler((AbstractGoTween t) =>
                         {
                             CoinSound.Play();
                         });
-                        chain.append(t2);
+                        chain.append(scaleDownTween);
 
                         chain.play();
                     }
