@@ -206,17 +206,17 @@ public class TileMap : MonoBehaviour
         {
             // An existing visual is always replaced, even when visualize is false. A new one is
             // created only when visualize is true.
-            var destroyIt = true;
+            var destroyedViz = false;
             //destroy visualization
             GameObject viz;
             if (VizDictionary.TryGetValue(hash, out viz))
             {
                 DestroyImmediate(viz);
                 VizDictionary.Remove(hash);
-                destroyIt = false;
+                destroyedViz = true;
             }
 
-            if (visualize || !destroyIt)
+            if (visualize || destroyedViz)
             {                
                 if (prefab != null)
                 {
@@ -327,18 +327,18 @@ public class TileMap : MonoBehaviour
     {
         if (clearPrevious)
         {
-            var indices = new List<int>();
+            var hashes = new List<int>();
             foreach (var pair in VizDictionary)
             {
-                indices.Add(pair.Key);
+                hashes.Add(pair.Key);
             }
 
-            foreach (var j in indices)
+            foreach (var hash in hashes)
             {
                 GameObject viz;
-                VizDictionary.TryGetValue(j, out viz);
+                VizDictionary.TryGetValue(hash, out viz);
                 DestroyImmediate(viz);
-                VizDictionary.Remove(j);
+                VizDictionary.Remove(hash);
             }
 
             // Also destroys persistent objects and any other children. They are rebuilt on the
@@ -519,10 +519,10 @@ public class TileMap : MonoBehaviour
                     }
                 }
 
-                foreach (var j in killThem)
+                foreach (var hash in killThem)
                 {
                     GameObject viz;
-                    VizDictionary.TryGetValue(j, out viz);
+                    VizDictionary.TryGetValue(hash, out viz);
                     if (Application.isPlaying)
                     {
                         // In play, objects go back to their pool. In the editor, they are
@@ -533,7 +533,7 @@ public class TileMap : MonoBehaviour
                     {
                         DestroyImmediate(viz);
                     }
-                    VizDictionary.Remove(j);                  
+                    VizDictionary.Remove(hash);                  
                 }                
             }
         }
