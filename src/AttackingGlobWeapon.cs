@@ -13,7 +13,7 @@ public class AttackingGlobWeapon : GlobWeapon
 
     public override bool InUse()
     {
-        // In use only while the state machine's current state id is 3.
-        return StateMachine.CurrentStateId == 3;
+        // In use only while the entity is in its Attack state.
+        return StateMachine.CurrentStateId == (int)EntityStateId.Attack;
     }
 }

@@ -55,7 +55,7 @@ public class CreatureManager : Singleton<CreatureManager>
         foreach (var startingGlob in StartingGlobWeapons)
         {
             // IndexOf gives -1 for a weapon that is not in GlobWeaponPrefabs.
-            SpawnGlob(Vector3.zero, System.Array.IndexOf<GameObject>(GlobWeaponPrefabs, startingGlob));
+            SpawnGlob(Vector3.zero, System.Array.IndexOf(GlobWeaponPrefabs, startingGlob));
         }
     }
 

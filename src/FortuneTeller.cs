@@ -111,7 +111,7 @@ public class FortuneTeller : MonoBehaviour
 
         var textComponent = textObject.GetComponent<Text>();
         textComponent.color = color;
-        textComponent.text = Corrupt(s, s, 1); ;
+        textComponent.text = Corrupt(s, s, 1);
 
         float waitTime = UnityEngine.Random.Range(MinStringDisplayTime, MaxStringDisplayTime);
         // Lines over 50 characters stay longer in proportion; 100 characters doubles the time.

@@ -734,7 +734,7 @@ public class GameManager : Singleton<GameManager>
                         // Places the new room so its matching door sits on this door; the
                         // subtraction assumes the new room was created at the origin.
                         Vector3 wantedPosition = door.transform.position;
-                        wantedPosition += -connectedDoor.transform.position;
+                        wantedPosition -= connectedDoor.transform.position;
                         connectedRoomObject.transform.position = wantedPosition;
                     }
 
@@ -750,20 +750,20 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     private Room GetRandomRoomPrefabWithDoorOrientation(RoomBorderOrientation orientation)
     {
-        Room startRoomPrefab = null;
+        Room roomPrefab = null;
         const int MaxIterations = 1000;
         int iterations = 0;
         do
         {
-            startRoomPrefab = RoomPrefabs[Util.RandomRangeNoRepeat(0, RoomPrefabs.Length)];
-            if (startRoomPrefab.DoorList.Exists(door => door.Orientation == orientation))
+            roomPrefab = RoomPrefabs[Util.RandomRangeNoRepeat(0, RoomPrefabs.Length)];
+            if (roomPrefab.DoorList.Exists(door => door.Orientation == orientation))
             {
                 break;
             }
         } while (iterations++ < MaxIterations);
-        if (startRoomPrefab.DoorList.Exists(door => door.Orientation == orientation))
+        if (roomPrefab.DoorList.Exists(door => door.Orientation == orientation))
         {
-            return startRoomPrefab;
+            return roomPrefab;
         }
         return null;
     }

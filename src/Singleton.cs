@@ -19,7 +19,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
 				if (_instance == null)
 				{
-					Debug.LogError("An _instance of " + typeof (T) + " is needed in the scene, but there is none.");
+					Debug.LogError("An instance of " + typeof (T) + " is needed in the scene, but there is none.");
 				}
 			}
 
