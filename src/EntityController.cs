@@ -340,10 +340,13 @@ public class EntityController : VoxelAnimController
             // sphere.
             foreach (var c in hitColliders)
             {
-                if (AttackTargetTagList.Contains(c.gameObject.tag) && c.gameObject.GetComponent<EntityController>() != null)
+                if (AttackTargetTagList.Contains(c.gameObject.tag))
                 {
                     var controller = c.gameObject.GetComponent<EntityController>();
-                    ApplyHit(controller);
+                    if (controller != null)
+                    {
+                        ApplyHit(controller);
+                    }
                 }
             }
         }
